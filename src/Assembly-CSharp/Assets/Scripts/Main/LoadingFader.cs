@@ -1,0 +1,45 @@
+using System.Collections;
+using UnityEngine;
+
+public class LoadingFader : Singleton<LoadingFader>
+{
+    [SerializeField] private LoadingPanel panel;
+    [SerializeField] private CanvasGroup group;
+
+    void Start()
+    {
+        panel.gameObject.SetActive(false);
+    }
+
+    public void Setup()
+    {
+        panel.Setup();
+        panel.UpdateSlider(1.0f);
+    }
+
+    public void Active()
+    {
+        panel.ActiveBackground();
+        panel.gameObject.SetActive(true);
+        DontDestroyOnLoad(gameObject);
+    }
+
+    public void FadeOut()
+    {
+        StartCoroutine(IEFadeOut());
+    }
+
+    IEnumerator IEFadeOut()
+    {
+        float max = 1.5f;
+        float time = max;
+        while (time > 0.0f)
+        {
+            time = Mathf.Clamp(time - Time.deltaTime, 0, max);
+            group.alpha = time / max;
+            yield return null;
+        }
+
+        Destroy(gameObject);
+    }
+}

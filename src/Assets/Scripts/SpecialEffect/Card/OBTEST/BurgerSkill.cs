@@ -1,0 +1,62 @@
+using UnityEngine;
+
+public class BurgerSkill : MonoBehaviour
+{
+    [SerializeField] private ParticleSystem fx;
+    [SerializeField] private Animation anim;
+    [SerializeField] private AudioSource audioSource;
+
+    private bool isPlayingFx;
+    private bool isPlayingAudio;
+
+    private void Start()
+    {
+        NoteGenerator.Instance.onPauseGame += OnPuaseGame;
+        NoteGenerator.Instance.onUnpauseGame += OnUnpauseGame;
+    }
+
+    private void OnPuaseGame()
+    {
+        anim["JingburgerSkill"].speed = 0f;
+
+        isPlayingFx = fx.isPlaying;
+        isPlayingAudio = audioSource.isPlaying;
+
+        if (isPlayingFx)
+        {
+            fx.Pause();
+        }
+
+        if (isPlayingAudio)
+        {
+            audioSource.Pause();
+        }
+    }
+
+    private void OnUnpauseGame()
+    {
+        anim["JingburgerSkill"].speed = 1f;
+
+        if (isPlayingFx)
+        {
+            fx.Play();
+        }
+
+        if (isPlayingAudio)
+        {
+            audioSource.Play();
+        }
+    }
+
+    public void PlayFx()
+    {
+        fx.gameObject.SetActive(true);
+        fx.Play();
+    }
+
+    public void PlayAudio()
+    {
+        audioSource.Play();
+        isPlayingAudio = true;
+    }
+}

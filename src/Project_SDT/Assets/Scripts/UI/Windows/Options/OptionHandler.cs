@@ -1,0 +1,73 @@
+using UnityEngine;
+using UnityEngine.Events;
+
+public class OptionHandler : MonoBehaviour {
+
+    [SerializeField]
+    private Option.SCENE optionType;
+
+    [SerializeField]
+    private UnityEvent onOpenPause;
+    [SerializeField]
+    private UnityEvent<string> onClosePause;
+
+    private const float INPUT_DELAY = 0.5f;
+
+    private float inputDelay;
+
+    private bool isPauseScene;
+
+    private static bool isLock;
+
+    private void Awake() {
+        isLock = false;
+    }
+
+    private void Start() {
+        isPauseScene = (optionType == Option.SCENE.Game || optionType == Option.SCENE.Timming);
+
+        inputDelay = INPUT_DELAY;
+    }
+
+    private void Update() {
+        if(Windows.isShowing || isLock) {
+            return;
+        }
+
+        if((inputDelay = Mathf.Clamp(inputDelay - Time.deltaTime, 0.0f, INPUT_DELAY)) > 0.0f) {
+            return;
+        }
+
+        if(Application.isFocused == false && isPauseScene || Input.GetKeyDown(KeyCode.Escape)) {
+            OpenOption();
+        }
+    }
+
+    private void OpenOption() {
+        if(Option.Show(optionType, CloseOption)) {
+            onOpenPause?.Invoke();
+        }
+    }
+
+    private void CloseOption(string command) {
+        try {
+            if(gameObject == null) {
+                return;
+            }
+        }
+        catch {
+            return;
+        }
+
+        if(command != "continue") {
+            inputDelay = INPUT_DELAY;
+        }
+
+        onClosePause?.Invoke(command);
+    }
+
+    //Static Methods ====================================================
+    public static void SwitchLock(bool isLock) {
+        OptionHandler.isLock = isLock;
+    }
+}

@@ -1,0 +1,64 @@
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+
+public class OptionKeyManager : MenuWindow {
+
+    [Header("Key Setting")]
+    [SerializeField]
+    private Animation popupAnim;
+
+    [SerializeField]
+    private OptionKey[] keys;
+
+    protected override void OnEnable() {
+        base.OnEnable();
+
+        popupAnim.gameObject.SetActive(false);
+
+        UpdateKeyImage();
+    }
+
+    private void UpdateKeyImage() {
+        for(int i = 0; i < 4; i++)
+        {
+            keys[i].UpdateKey(Setting.Instance.GetKey(KEY.Key4, i, true));
+        }
+    }
+
+    public void OnChangeKey(int keyIndex) {
+        StartCoroutine(IEChangeKey(keyIndex));
+    }
+
+    private IEnumerator IEChangeKey(int keyIndex) {
+        isLockUpdate = true;
+        popupAnim.gameObject.SetActive(true);
+        popupAnim.Play("PopupSideOpen");
+
+        var keyCodes = (KeyCode[])System.Enum.GetValues(typeof(KeyCode));
+        KeyCode selectKey = (KeyCode)0;
+
+        yield return new WaitForEndOfFrame();
+
+        while((int)selectKey == 0) {
+            if(Input.anyKeyDown && !Input.GetKeyDown(KeyCode.Return)) {
+                foreach(var code in keyCodes) {
+                    if(Input.GetKeyDown(code)) {
+                        selectKey = code;
+                        break;
+                    }
+                }
+            }
+
+            yield return null;
+        }
+
+        if(selectKey != KeyCode.Escape) {
+            Setting.Instance.SetKey(KEY.Key4, keyIndex, selectKey, true);
+            UpdateKeyImage();
+        }
+
+        popupAnim.Play("PopupSideClose");
+        isLockUpdate = false;
+    }
+}

@@ -1,0 +1,12 @@
+public enum NUMSIGN
+{
+    Plus,
+    Equal,
+    Minus
+}
+
+public enum TOP_MENU
+{
+    File,
+    Edit,
+}

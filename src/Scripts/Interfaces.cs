@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public interface IEditIndex
+{
+    RectTransform rect        { get; set; }
+    int           editIndex   { get; set; }
+}
