@@ -96,7 +96,7 @@ public class Setting : ScriptableObject
     public bool ChangeRefreshRate(bool isLeft)
     {
         int t = PlayerPrefs.GetInt(KEY_REFRESH_RATE);
-        var refeshRate = (REFRESH_RATE)Mathf.Clamp(t + (isLeft ? -1 : 1), 0, (int)REFRESH_RATE.Size - 1);
+        var refeshRate = (REFRESH_RATE)Mathf.Clamp(t + (isLeft ? -1 : 1), 0, (int)REFRESH_RATE.COUNT - 1);
 
         if (t != (int)refeshRate)
         {
@@ -189,7 +189,7 @@ public class Setting : ScriptableObject
     public bool ChangeDisplayMode(bool isLeft)
     {
         var t = DisplayMode;
-        var display = (DISPLAY_MODE)Mathf.Clamp((int)t + (isLeft ? -1 : 1), 0, (int)DISPLAY_MODE.Size - 1);
+        var display = (DISPLAY_MODE)Mathf.Clamp((int)t + (isLeft ? -1 : 1), 0, (int)DISPLAY_MODE.Count - 1);
 
         if (t != display)
         {

@@ -392,7 +392,7 @@ public class StoryBundle : ScriptableObject
             string loadData = file.ReadToEnd().Trim();
             loadData = CryptManager.Decrypt(loadData);
             save = JsonUtility.FromJson<StorySaveData>(loadData);
-            save.difficult = (global::STORY_DIFFICULT)Mathf.Clamp((int)save.difficult, 0, (int)global::STORY_DIFFICULT.Size - 1);
+            save.difficult = (global::STORY_DIFFICULT)Mathf.Clamp((int)save.difficult, 0, (int)global::STORY_DIFFICULT.Count - 1);
         }
     }
     public void Remove()

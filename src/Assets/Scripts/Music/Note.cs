@@ -37,7 +37,7 @@ public class Note : MonoBehaviour, IComparable<Note>
         this.data = data;
         this.noteIndex = Mathf.RoundToInt((float)(data.headMilliSec / Music.Instance.notePerMilliSec));
 
-        this.gameObject.name = data.type == NOTE.NOTE
+        this.gameObject.name = data.type == NOTE.Single
             ? string.Format("Note_{0}_{1}", noteIndex, data.index)
             : string.Format("LongNote_{0}_{1}", noteIndex, data.index);
 

@@ -309,7 +309,7 @@ public class NoteGenerator : Generator
             hpBar.UpdateHp(hp, maxHp);
         }
 
-        if (hp < maxHp && judge < Judgement.JUDGE.GOOD)
+        if (hp < maxHp && judge < Judgement.JUDGE.Good)
         {
             hp = Mathf.Clamp(hp + 1, 0, maxHp);
             hpBar.UpdateHp(hp, maxHp);

@@ -68,7 +68,7 @@ public class Option : Singleton<Option> {
             window.gameObject.SetActive(false);
         }
 
-        foreach(UIButton button in buttons) {
+        foreach(UIButton button in this.buttons) {
             button.gameObject.SetActive(false);
         }
 

@@ -8,6 +8,7 @@ public class OptionSystemManager : MenuWindow {
     public void OnSystemRemoved() {
         popup.Show("<경고>\n데이터 파일을 삭제할까요?", "예", "아니오", (index) => {
             if(index == 0) {
+                BundlePackage.storyBundle.Remove();
                 BundlePackage.storyBundle.Init();
             }
         });
