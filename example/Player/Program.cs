@@ -84,7 +84,22 @@ public static class Program
         return 0;
     }
 
-    private static KeyCode Key(string name) => (KeyCode)Enum.Parse(typeof(KeyCode), name, true);
+    /// <summary>A KeyCode name; also Up/Down/Left/Right for the arrows, Enter, Esc and the digits.</summary>
+    private static KeyCode Key(string name)
+    {
+        if (name.Length == 1 && char.IsDigit(name[0]))
+            name = "Alpha" + name;
+        else if (name.Equals("Enter", StringComparison.OrdinalIgnoreCase))
+            name = "Return";
+        else if (name.Equals("Esc", StringComparison.OrdinalIgnoreCase))
+            name = "Escape";
+        else if (new[] { "Up", "Down", "Left", "Right" }.Contains(name, StringComparer.OrdinalIgnoreCase))
+            name += "Arrow";
+        if (Enum.TryParse(name, true, out KeyCode key))
+            return key;
+        Console.WriteLine($"unknown key: {name}");
+        return KeyCode.None;
+    }
 
     /// <summary>Prints the text of a panel each time it is shown with a new text (popups, notices).</summary>
     public static void Watch(string tag, GameObject panel, TMP_Text text) => watches.Add((tag, panel, text, null));
@@ -127,5 +142,8 @@ public static class Program
             Console.WriteLine($"{(isSelected ? "> " : "  ")}{text.text.Replace("\n", " / ")}");
         foreach (Transform child in transform)
             PrintTexts(child, isSelected);
+        var toggles = transform.Cast<Transform>().Select(child => child.GetComponent<UnityEngine.UI.Toggle>()).Where(t => t != null).ToList();
+        if (toggles.Count > 1)
+            Console.WriteLine("  " + string.Concat(toggles.Select(t => t.isOn ? "■" : "□")));
     }
 }

@@ -347,13 +347,15 @@ namespace UnityEngine
             return clone;
         }
 
+        // 엔진의 컴포넌트는 상태 전부를, 게임의 스크립트는 직렬화되는 필드만 복사한다.
         private static void CopyFields(object source, object target, Dictionary<Object, Object> map)
         {
             for (var type = source.GetType(); type != null && type != typeof(MonoBehaviour) && type != typeof(Behaviour) && type != typeof(Component); type = type.BaseType)
             {
+                bool isEngine = type.Assembly == typeof(Object).Assembly;
                 foreach (var field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    if (!Serialization.IsSerialized(field))
+                    if (isEngine ? typeof(Delegate).IsAssignableFrom(field.FieldType) : !Serialization.IsSerialized(field))
                         continue;
                     field.SetValue(target, CopyValue(field.GetValue(source), map));
                 }
@@ -382,7 +384,8 @@ namespace UnityEngine
                     return newList;
             }
             var valueType = value.GetType();
-            if (valueType.IsPrimitive || valueType.IsEnum || !valueType.IsDefined(typeof(SerializableAttribute), false) || value is Delegate)
+            bool isEngine = valueType.Assembly == typeof(Object).Assembly;
+            if (valueType.IsPrimitive || valueType.IsEnum || !(isEngine || valueType.IsDefined(typeof(SerializableAttribute), false)) || value is Delegate)
                 return value;
             var copy = valueType.IsValueType ? value : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(valueType);
             CopyFields(value, copy, map);

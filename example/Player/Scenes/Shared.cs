@@ -73,7 +73,7 @@ public static partial class Scenes
     });
 
     /// <summary>Escape opens the option window of the scene's type.</summary>
-    private static OptionHandler Handler(Build.Parent parent, Option.SCENE type, UnityAction onOpen, UnityAction<string> onClose)
+    private static OptionHandler Handler(Build.Parent parent, global::Option.SCENE type, UnityAction onOpen, UnityAction<string> onClose)
     {
         var handler = Obj("OptionHandler", parent).Add<OptionHandler>(new { optionType = type });
         if (onOpen != null)

@@ -30,6 +30,15 @@ public class MusicSelectRoot : MonoBehaviour
         musicInfo.SetupMusicInfo(bundle);
     }
 
+    public void OnCloseOption(string command)
+    {
+        if (command == "goTitle")
+        {
+            isLockInput = true;
+            Fader.Instance.FadeOut(() => SceneManager.LoadScene("Title"));
+        }
+    }
+
     protected void PlayMusic(PlayMusicBundle bundle)
     {
         StartCoroutine(IEPlayMusic(bundle));

@@ -7,8 +7,6 @@ public class Fader : Singleton<Fader>
     [SerializeField] private CanvasGroup group;
     [SerializeField] private float fadeTime = 0.5f;
 
-    private Coroutine fadeRoutine;
-
     protected new void Awake()
     {
         base.Awake();
@@ -20,12 +18,12 @@ public class Fader : Singleton<Fader>
 
     public void FadeIn()
     {
-        StartFade(0.0f, null);
+        StartCoroutine(IEFade(0.0f, null));
     }
 
     public void FadeOut(Action onEnd)
     {
-        StartFade(1.0f, onEnd);
+        StartCoroutine(IEFade(1.0f, onEnd));
     }
 
     public void ChangeFadeTime(float fadeTime)
@@ -33,24 +31,18 @@ public class Fader : Singleton<Fader>
         this.fadeTime = fadeTime;
     }
 
-    private void StartFade(float destination, Action onEnd)
-    {
-        if (fadeRoutine != null)
-        {
-            StopCoroutine(fadeRoutine);
-        }
-        fadeRoutine = StartCoroutine(IEFade(destination, onEnd));
-    }
-
+    // 페이드는 각자 fadeTime 동안 진행되고 끝나면 콜백을 부른다.
     private IEnumerator IEFade(float destination, Action onEnd)
     {
-        while (group.alpha != destination)
+        float start = group.alpha;
+        float time = 0.0f;
+        while (time < fadeTime)
         {
-            group.alpha = Mathf.MoveTowards(group.alpha, destination, Time.deltaTime / fadeTime);
+            time = Mathf.Clamp(time + Time.deltaTime, 0.0f, fadeTime);
+            group.alpha = start + (destination - start) * (time / fadeTime);
             yield return null;
         }
 
-        fadeRoutine = null;
         onEnd?.Invoke();
     }
 }
