@@ -35,6 +35,30 @@ public sealed class GameFolder : IDisposable
         }
     }
 
+    /// <summary>A story save as the game writes it: the stages of the members given, then ISEDOL and WAKGOOD; tutorials already seen.</summary>
+    public StorySaveData WriteStory(STORY_DIFFICULT difficult, int level, int hp, int life, STORY_CATEGORY[] members, params CARD[] cards)
+    {
+        var save = new StorySaveData
+        {
+            difficult = difficult, storyLevel = level, isReadStory = true, isExistData = true, maxHp = hp, hp = hp, life = life,
+            haveCards = cards.Select(id => new HaveCard { id = id, name = id.ToString(), level = 1, maxLevel = 3 }).ToList(),
+            stages = members.Concat(new[] { STORY_CATEGORY.ISEDOL, STORY_CATEGORY.WAKGOOD }).Select(member =>
+                new Stage(member, Enumerable.Range(1, member < STORY_CATEGORY.ISEDOL ? 3 : 1).Select(i => $"{member}_0{i}").ToArray())).ToArray(),
+        };
+        File.WriteAllText(Path.Combine(Data, "PlayerPrefs.json"), "{" + string.Join(",",
+            Enum.GetNames(typeof(TutorialData.TUTORIAL)).Select(name => $"\"Tutorial_{name}\":1")) + "}");
+        return WriteStory(save);
+    }
+
+    public StorySaveData WriteStory(StorySaveData save)
+    {
+        Directory.CreateDirectory(SaveData);
+        File.WriteAllText(Path.Combine(SaveData, "Story.wak"), CryptManager.Encrypt(JsonUtility.ToJson(save, true)));
+        return save;
+    }
+
+    public StorySaveData ReadStory() => JsonUtility.FromJson<StorySaveData>(Decrypt("SaveData", "Story.wak"));
+
     /// <summary>Reads a file the game wrote with CryptManager.</summary>
     public string Decrypt(params string[] path) => CryptManager.Decrypt(File.ReadAllText(Path.Combine(new[] { Data }.Concat(path).ToArray())).Trim());
 
@@ -71,6 +95,8 @@ public sealed class GameFolder : IDisposable
             process.Kill(true);
             throw new TimeoutException("Player did not finish:\n" + output.Result);
         }
+        if (Environment.GetEnvironmentVariable("WJMAX_TEST_LOG") is string log)
+            File.AppendAllText(log, $"==== {commands}\n{output.Result}{error.Result}");
         return output.Result + error.Result;
     }
 

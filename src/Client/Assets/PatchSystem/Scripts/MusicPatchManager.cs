@@ -270,7 +270,7 @@ public class MusicPatchManager : MonoBehaviour
         string pathRoot = Path.GetPathRoot(Application.dataPath);
         foreach (DriveInfo d in drives)
         {
-            if (d.Name.Contains(pathRoot[0]))
+            if (d.Name.Equals(pathRoot, StringComparison.OrdinalIgnoreCase))
             {
                 ulong availableBytes = (ulong)d.AvailableFreeSpace; // 여유 용량 바이트 단위로.
                 ulong patchBytes = needSize;                         // 패치 파일 필요 용량.

@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using TMPro;
 using UnityEngine;
 
@@ -87,11 +88,16 @@ public class Popup : Singleton<Popup>
         {
             AudioManager.Instance.PlaySe(AudioManager.SE.ConfirmButton);
             panel.SetActive(false);
-            Windows.CloseWindow(gameObject);
-
-            var callback = onClose;
+            StartCoroutine(IEClose(onClose, index));
             onClose = null;
-            callback?.Invoke(index);
         }
+    }
+
+    // 닫는 Return 입력이 아래 창에 전달되지 않도록 다음 프레임에 창을 닫고 콜백을 부른다.
+    private IEnumerator IEClose(Action<int> callback, int index)
+    {
+        yield return null;
+        Windows.CloseWindow(gameObject);
+        callback?.Invoke(index);
     }
 }
