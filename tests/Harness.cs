@@ -57,6 +57,9 @@ public sealed class GameFolder : IDisposable
         return save;
     }
 
+    public int Pref(string key) =>
+        int.Parse(System.Text.RegularExpressions.Regex.Match(File.ReadAllText(Path.Combine(Data, "PlayerPrefs.json")), $"\"{key}\": (-?\\d+)").Groups[1].Value);
+
     public StorySaveData ReadStory() => JsonUtility.FromJson<StorySaveData>(Decrypt("SaveData", "Story.wak"));
 
     /// <summary>Reads a file the game wrote with CryptManager.</summary>
@@ -95,8 +98,6 @@ public sealed class GameFolder : IDisposable
             process.Kill(true);
             throw new TimeoutException("Player did not finish:\n" + output.Result);
         }
-        if (Environment.GetEnvironmentVariable("WJMAX_TEST_LOG") is string log)
-            File.AppendAllText(log, $"==== {commands}\n{output.Result}{error.Result}");
         return output.Result + error.Result;
     }
 

@@ -18,16 +18,30 @@ public class PlayTests
     public void SongSelectChoosesSongModeAndSpeedThenLoadsTheGame()
     {
         using var folder = new GameFolder(songs: true);
-        var output = folder.Play($"{TITLE};{NORMAL_FIRST};key Down;key Right;key 2;wait 0.2;screen;key Return;wait 1;screen;wait 2");
+        var output = folder.Play($"{TITLE};{NORMAL_FIRST};screen;key Down;key Right;key 2;wait 0.2;screen;key Return;wait 3");
 
-        var select = output.Substring(output.IndexOf("[scene] Main"));
-        Assert.Contains("초록 신호", select);
-        Assert.Contains("Angel Lv.", select);
-        Assert.Contains("x3.1", select);
-        var loading = select.Substring(select.IndexOf("[/screen]"));
+        var first = ScreenAfter(output, "[scene] Main");
+        Assert.Contains("Pixel Heart", first);
+        Assert.Contains("Messi Lv.1", first);
+        var chosen = ScreenAfter(output, "Messi Lv.1");
+        Assert.Contains("초록 신호", chosen);
+        Assert.Contains("Angel Lv.", chosen);
+        Assert.Contains("x3.1", chosen);
+        Assert.EndsWith("[scene] Game\n[quit]\n", output);
+        Assert.Contains("\"USER_SPEED\": 31", File.ReadAllText(Path.Combine(folder.Data, "PlayerPrefs.json")));
+    }
+
+    [Fact]
+    public void LoadingScreenShowsWhileTheSongLoadsThenFades()
+    {
+        using var folder = new GameFolder(songs: true);
+        var output = folder.Play($"{TITLE};{NORMAL_FIRST};key Return;wait 1;screen;wait 1.5;screen;wait 2;screen");
+
+        var loading = ScreenAfter(output, "[scene] Main");
         Assert.Contains("TIP:", loading);
         Assert.Contains("GOSEGU test", loading);
-        Assert.Contains("[scene] Game", loading);
+        Assert.Contains("TIP:", ScreenAfter(output, "[scene] Game"));
+        Assert.DoesNotContain("TIP:", output.Substring(output.LastIndexOf("[screen]")));
     }
 
     [Fact]

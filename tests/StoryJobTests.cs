@@ -107,4 +107,19 @@ public class StoryJobTests
         Assert.Contains("[system] 깜찍이 획득!", output);
         Assert.Equal(2, folder.ReadStory().haveCards.Single(card => card.id == CARD.Snail).level);
     }
+
+    [Fact]
+    public void PausedStorySongGoesBackToTheStoryOrToTheTitleLosingALife()
+    {
+        using var folder = new GameFolder(songs: true);
+        folder.WriteStory(STORY_DIFFICULT.Easy, 0, 150, 5, MEMBERS);
+        var back = folder.Play($"{CONTINUE};key Return;wait 4;key Escape;wait 0.5;screen;key Down;key Return;wait 2");
+        Assert.Contains("> 계속하기", back);
+        Assert.EndsWith("[scene] StoryMain\n[quit]\n", back);
+        Assert.Equal(5, folder.ReadStory().life);
+
+        var title = folder.Play($"{CONTINUE};key Return;wait 4;key Escape;wait 0.5;key Down;key Down;key Return;wait 2");
+        Assert.EndsWith("[scene] Title\n[quit]\n", title);
+        Assert.Equal(4, folder.ReadStory().life);
+    }
 }
