@@ -23,7 +23,6 @@ namespace UnityEngine
     {
         private static readonly HashSet<KeyCode> held = new HashSet<KeyCode>();
         private static readonly HashSet<KeyCode> down = new HashSet<KeyCode>();
-        private static readonly HashSet<KeyCode> up = new HashSet<KeyCode>();
         private static readonly List<(KeyCode key, bool press)> queued = new List<(KeyCode, bool)>();
 
         /// <summary>The host presses a key; it counts from the next frame on.</summary>
@@ -33,20 +32,18 @@ namespace UnityEngine
         internal static void NextFrame()
         {
             down.Clear();
-            up.Clear();
             foreach (var (key, press) in queued)
             {
                 if (press && held.Add(key))
                     down.Add(key);
-                else if (!press && held.Remove(key))
-                    up.Add(key);
+                else if (!press)
+                    held.Remove(key);
             }
             queued.Clear();
         }
 
         public static bool GetKey(KeyCode key) => held.Contains(key);
         public static bool GetKeyDown(KeyCode key) => down.Contains(key);
-        public static bool GetKeyUp(KeyCode key) => up.Contains(key);
         public static bool anyKey => held.Count > 0;
         public static bool anyKeyDown => down.Count > 0;
     }

@@ -228,7 +228,6 @@ namespace UnityEngine.Audio
             values[name] = value;
             return true;
         }
-        public bool GetFloat(string name, out float value) => values.TryGetValue(name, out value);
     }
 }
 
@@ -243,14 +242,9 @@ namespace UnityEngine.Video
         private bool preparing;
         public string url { get; set; }
         public double time { get; set; }
-        public bool isPrepared { get; private set; }
         public bool isPlaying { get; private set; }
 
-        public void Prepare()
-        {
-            isPrepared = false;
-            preparing = true;
-        }
+        public void Prepare() => preparing = true;
 
         public void Play() => isPlaying = !string.IsNullOrEmpty(url);
         public void Pause() => isPlaying = false;
@@ -260,8 +254,7 @@ namespace UnityEngine.Video
             if (preparing)
             {
                 preparing = false;
-                isPrepared = !string.IsNullOrEmpty(url) && File.Exists(url);
-                if (isPrepared)
+                if (!string.IsNullOrEmpty(url) && File.Exists(url))
                     prepareCompleted?.Invoke(this);
             }
             if (isPlaying)

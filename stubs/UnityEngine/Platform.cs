@@ -82,20 +82,22 @@ namespace UnityEngine
         private static void Set(string key, object value)
         {
             Values[key] = value;
+            Write();
+        }
+
+        private static void Write()
+        {
             Directory.CreateDirectory(Path.GetDirectoryName(FilePath));
             File.WriteAllText(FilePath, JsonConvert.SerializeObject(values, Formatting.Indented));
         }
 
         public static int GetInt(string key, int defaultValue = 0) => Values.TryGetValue(key, out var v) ? Convert.ToInt32(v) : defaultValue;
         public static void SetInt(string key, int value) => Set(key, value);
-        public static bool HasKey(string key) => Values.ContainsKey(key);
 
         public static void DeleteKey(string key)
         {
             if (Values.Remove(key))
-                Set(key, null);
-            Values.Remove(key);
-            File.WriteAllText(FilePath, JsonConvert.SerializeObject(values, Formatting.Indented));
+                Write();
         }
     }
 

@@ -93,7 +93,7 @@ public class EditDirectory : Singleton<EditDirectory>
 
     private void Update()
     {
-        // 연 프레임, 위에 팝업이 있을 때, 팝업이 닫힌 프레임에는 입력을 받지 않는다.
+        // 연 프레임과 위에 팝업이 있을 때는 입력을 받지 않는다.
         if(!window.activeSelf || lockFrame == Time.frameCount || !Windows.IsTop(transform))
             return;
 
@@ -149,7 +149,7 @@ public class EditDirectory : Singleton<EditDirectory>
 
         if(result.IndexOfAny(Path.GetInvalidFileNameChars()) >= 0)
         {
-            Singleton<Popup>.Instance.Show("파일 이름에 쓸 수 없는 문자가 있습니다.", () => lockFrame = Time.frameCount);
+            Singleton<Popup>.Instance.Show("파일 이름에 쓸 수 없는 문자가 있습니다.");
             return;
         }
 
@@ -157,7 +157,6 @@ public class EditDirectory : Singleton<EditDirectory>
         {
             Singleton<Popup>.Instance.Show($"{result}\n이미 있는 파일입니다. 덮어쓰시겠습니까?", "덮어쓰기", "취소", button =>
             {
-                lockFrame = Time.frameCount;
                 if(button == 0)
                 {
                     Close(result);

@@ -61,7 +61,7 @@ public class EditMusicInfo : Singleton<EditMusicInfo>
 
     private void Update()
     {
-        // 연 프레임, 위에 팝업이 있을 때, 팝업이 닫힌 프레임에는 입력을 받지 않는다.
+        // 연 프레임과 위에 팝업이 있을 때는 입력을 받지 않는다.
         if(!window.activeSelf || lockFrame == Time.frameCount || !Windows.IsTop(transform))
             return;
 
@@ -128,7 +128,7 @@ public class EditMusicInfo : Singleton<EditMusicInfo>
         if(!bundle.info.IsSetInfo())
         {
             var reason = string.IsNullOrEmpty(bundle.info.title) ? "제목이 비었습니다." : "BPM은 0보다 커야 합니다.";
-            Singleton<Popup>.Instance.Show("기본 정보 변경 실패\n" + reason, () => lockFrame = Time.frameCount);
+            Singleton<Popup>.Instance.Show("기본 정보 변경 실패\n" + reason);
             return;
         }
         Close(true);
