@@ -29,14 +29,14 @@ public class JudgementTests
     [Fact]
     public void MixedJudgesWeightScoreAndRateAndMissBreaksCombo()
     {
-        var record = new Judgement.Record(JUDGE.Miss, 4, 4);
-        foreach (var judge in new[] { JUDGE.Perfect, JUDGE.Great, JUDGE.Miss, JUDGE.Good })
+        var record = new Judgement.Record(JUDGE.Miss, 5, 5);
+        foreach (var judge in new[] { JUDGE.Perfect, JUDGE.Great, JUDGE.Bad, JUDGE.Miss, JUDGE.Good })
             record.AddJudge(judge, judge);
 
         var result = Result(record);
-        Assert.Equal(52.5f, result.rate, 2);
-        Assert.InRange(result.score, 183749, 183751);   // 350000 / 4 * (1 + 0.7 + 0.4)
-        Assert.Equal((2, 3, 1), (result.noteScore.highCombo, result.noteScore.hitCount, result.noteScore.miss));
+        Assert.Equal(44f, result.rate, 2);
+        Assert.InRange(result.score, 153999, 154001);   // 350000 / 5 * (1 + 0.7 + 0.1 + 0.4)
+        Assert.Equal((3, 4, 1), (result.noteScore.highCombo, result.noteScore.hitCount, result.noteScore.miss));
         Assert.False(result.isFullCombo);
         Assert.Equal(RANK.Noob, result.rank);
     }
