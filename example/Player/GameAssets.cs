@@ -10,7 +10,8 @@ using UnityEngine.Audio;
 /// </summary>
 public static class GameAssets
 {
-    private const string MEMBER_KEYS = "ibljgvdwp";
+    /// <summary>The story members' keys, as MemberConvert gives them; 'p' is the hidden boss's.</summary>
+    public static readonly char[] MEMBER_KEYS = Enumerable.Range(0, (int)STORY_CATEGORY.Count).Select(i => ((STORY_CATEGORY)i).ToKey()).ToArray();
 
     public static readonly ClosetBundle closet = ScriptableObject.CreateInstance<ClosetBundle>();
     public static readonly ResultData result = ScriptableObject.CreateInstance<ResultData>();
@@ -32,7 +33,7 @@ public static class GameAssets
     }
 
     private static string[] MemberNames(string prefix, int count) =>
-        MEMBER_KEYS.SelectMany(key => Enumerable.Range(1, count).Select(i => $"{prefix}{key}{i:00}")).ToArray();
+        MEMBER_KEYS.Append('p').SelectMany(key => Enumerable.Range(1, count).Select(i => $"{prefix}{key}{i:00}")).ToArray();
 
     private static ResourceBundle CreateResource()
     {

@@ -293,7 +293,6 @@ namespace UnityEngine
             var clone = CloneHierarchy(source, parent, map);
             foreach (var pair in map.Where(p => p.Key is Component && !(p.Key is Transform)).ToList())
                 CopyFields(pair.Key, pair.Value, map);
-            clone.transform.localPosition = source.transform.localPosition;
             Engine.OnInstantiated(clone);
             return clone;
         }

@@ -6,8 +6,6 @@ using static Build;
 
 public static partial class Scenes
 {
-    private static readonly string[] MEMBER_KEYS = { "i", "b", "l", "j", "g", "v", "d", "w" };
-
     [Scene]
     private static void Main()
     {
@@ -47,7 +45,7 @@ public static partial class Scenes
             talkerPrefab = TalkerPrefab(),
             flowerPrefab = FlowerPrefab(),
             creditPrefab = CreditPrefab(),
-            talkSprites = MEMBER_KEYS.Select(key => Sprite($"talk_{key}")).ToArray(),
+            talkSprites = GameAssets.MEMBER_KEYS.Select(key => Sprite($"talk_{key}")).ToArray(),
             memberGroup = member.Add<CanvasGroup>(),
             talkPanelImage = member.Add<UnityEngine.UI.Image>(),
             charactorImage = Image("Charactor", member),
@@ -125,7 +123,7 @@ public static partial class Scenes
         {
             nextText = Text("Next", root),
             backLine = Image("BackLine", root),
-            memberSprites = MEMBER_KEYS.SelectMany(key => new[] { Sprite($"f{key}01"), Sprite($"f{key}02") }).ToArray(),
+            memberSprites = GameAssets.MEMBER_KEYS.SelectMany(key => new[] { Sprite($"f{key}01"), Sprite($"f{key}02") }).ToArray(),
             flowPanels = Many(5, i => FlowPanel($"Stage{i}")),
             hiddenPanel = FlowPanel("Hidden"),
             bundle = GameAssets.story,
