@@ -66,6 +66,14 @@ public class EngineTests
         Assert.InRange(Build.Event<Image>(back, "imageBack").color.a, 0.1f, 0.9f);   // 다음 그림이 떠오르는 중
     }
 
+    private static void Key(KeyCode key)
+    {
+        Input.Press(key);
+        Engine.Step();
+        Input.Release(key);
+        Engine.Step();
+    }
+
     [Fact]
     public void EquippedCardsActInNormalPlay()
     {
@@ -75,20 +83,31 @@ public class EngineTests
         Scenes.Register();
         UnityEngine.SceneManagement.SceneManager.LoadScene("DataLoad");
         Run(2f);
-        Input.Press(KeyCode.Return);
-        Run(0.1f);
-        Input.Release(KeyCode.Return);
-        Run(2f);
+        Key(KeyCode.Return);
+        Run(2.5f);
+        Key(KeyCode.Return);
+        Run(0.2f);
 
-        var bundle = BundlePackage.allBundles.Single(b => b.folder == "WAKGOOD_01");
-        bundle.ChangeMode(MODE.Minsu);
-        bundle.LoadAudioClip(null);
-        User.Instance.selectedBundle = bundle;
-        User.Instance.isStoryMode = false;
         BundlePackage.closet.EquipCard(BundlePackage.resourceBundle.GetCardEquip(CARD.Bmw2));
         BundlePackage.closet.EquipCard(BundlePackage.resourceBundle.GetCardEquip(CARD.Tool2));
-        UnityEngine.SceneManagement.SceneManager.LoadScene("Game");
-        Run(2.5f);
+        BundlePackage.closet.Save();
+        BundlePackage.closet.Reset();
+        Key(KeyCode.Return);   // 일반 모드: 처음에는 싱크 조절 룸을 거친다.
+        Run(1.5f);
+        var music = Build.Event<AudioSource>(Engine.rootObjects.Single(o => o.name == "Timming").GetComponent<TimmingBGM>(), "audioSource");
+        Assert.Equal((true, true, 0.8f), (music.isPlaying, music.loop, music.volume));
+        Key(KeyCode.Return);
+        Key(KeyCode.Return);
+        Key(KeyCode.Return);
+        Run(0.3f);
+        Assert.InRange(music.volume, 0.1f, 0.7f);
+        Run(1f);
+        Key(KeyCode.UpArrow);
+        Key(KeyCode.RightArrow);
+        Key(KeyCode.RightArrow);
+        Key(KeyCode.RightArrow);
+        Key(KeyCode.Return);
+        Run(4f);
 
         T Field<T>(string name) => (T)typeof(NoteGenerator).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(NoteGenerator.Instance);
         Assert.Equal((1200, 1200, 68), (Field<int>("hp"), Field<int>("maxHp"), Field<int>("damage")));   // 최대 체력 +20%, 받는 데미지 -15%

@@ -23,6 +23,7 @@ public class PlayTests
         var first = ScreenAfter(output, "[scene] Main");
         Assert.Contains("Pixel Heart", first);
         Assert.Contains("Messi Lv.1", first);
+        Assert.Contains("일반", first);
         var chosen = ScreenAfter(output, "Messi Lv.1");
         Assert.Contains("초록 신호", chosen);
         Assert.Contains("Angel Lv.", chosen);
@@ -73,7 +74,8 @@ public class PlayTests
         Assert.Contains("다시하기", screen);
         Assert.DoesNotContain("[scene] Result", over);
 
-        var auto = folder.Play($"{TITLE};key Return;wait 1;key X;key X;wait 0.2;screen;key Return;wait 12.5;screen;wait 4");
+        folder.Play($"{TITLE};key Return;wait 1;key X;key X");
+        var auto = folder.Play($"{TITLE};key Return;wait 1;screen;key Return;wait 12.5;screen;wait 4");
         Assert.Contains("오토", After(auto, "[scene] Main"));
         var play = After(auto, "[screen]");
         Assert.Contains("AUTO PLAY", play);

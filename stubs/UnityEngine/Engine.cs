@@ -315,6 +315,8 @@ namespace UnityEngine
                 if (root.activeInHierarchy)
                     Wake(behaviour);
             }
+            foreach (var source in root.components.OfType<AudioSource>().Where(s => s.playOnAwake && s.enabled))
+                source.Play();
             foreach (var child in root.transform.children.ToList())
                 Activate(child.gameObject);
         }

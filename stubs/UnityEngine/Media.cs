@@ -47,6 +47,8 @@ namespace UnityEngine
         public float volume { get; set; } = 1f;
         public float pitch { get; set; } = 1f;
         public bool loop { get; set; }
+        /// <summary>Plays the clip when the object is activated (Unity's default is true; here the scene sets it where it is meant).</summary>
+        public bool playOnAwake { get; set; }
         public bool isPlaying { get; private set; }
         public float time { get; set; }
         public int timeSamples => clip == null ? 0 : (int)(time * clip.frequency);

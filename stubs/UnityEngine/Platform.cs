@@ -22,7 +22,8 @@ namespace UnityEngine
         public static string version => "1.0.0";
         public static int targetFrameRate { get; set; } = -1;
         public static bool isFocused => true;
-        public static NetworkReachability internetReachability => NetworkReachability.ReachableViaLocalAreaNetwork;
+        public static NetworkReachability internetReachability => System.Net.NetworkInformation.NetworkInterface.GetIsNetworkAvailable()
+            ? NetworkReachability.ReachableViaLocalAreaNetwork : NetworkReachability.NotReachable;
 
         public static void Quit() => Engine.Quit();
         public static void OpenURL(string url) => Debug.Log("OpenURL " + url);

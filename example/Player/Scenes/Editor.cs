@@ -10,6 +10,7 @@ public static partial class Scenes
     {
         Globals();
         var root = Obj("Editor");
+        Handler(root, global::Option.SCENE.Editor, null, null);
         Text("Keys", root, "F1 새로 만들기  F2 열기  F3 저장  F4 다른 이름으로 저장  F5 기본 정보  F6 제작자  F7 폴더 열기");
 
         var parts = Gear(root);

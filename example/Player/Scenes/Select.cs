@@ -143,7 +143,7 @@ public static partial class Scenes
             textRect = (RectTransform)text.transform,
             speedButton = Text("Speed", root, "Esc: 빠르게").gameObject,
             confirmButton = Text("Confirm", root, "Return: 확인").gameObject,
-            bgmSource = root.Audio(Sound("credit")),
+            bgmSource = Music(root, "credit", 180, false),
         });
     }
 
@@ -160,7 +160,17 @@ public static partial class Scenes
             Text("Guide1", root, "←/→ 로 5ms씩 조절합니다. (Return)").gameObject,
             Text("Guide2", root, "←/→ 싱크 조절  Return: 나가기").gameObject,
         };
-        var bgm = root.Add<TimmingBGM>(new { audioSource = root.Audio(Sound("timming")), closetBundle = GameAssets.closet, guidPanels = panels });
+        Handler(root, global::Option.SCENE.Timming, null, null);
+        var bgm = root.Add<TimmingBGM>(new { audioSource = Music(root, "timming", 30, true), closetBundle = GameAssets.closet, guidPanels = panels });
         root.Add<TimmingGuide>(new { bgm, guidePanels = panels, syncText = Text("Sync", root) });
+    }
+
+    /// <summary>A scene's music that plays as the scene loads (Play On Awake); the scripts only fade it.</summary>
+    private static AudioSource Music(GameObject root, string name, int seconds, bool loop)
+    {
+        var source = root.Audio(AudioClip.Create(name, 44100 * seconds, 1, 44100, false));
+        source.playOnAwake = true;
+        source.loop = loop;
+        return source;
     }
 }

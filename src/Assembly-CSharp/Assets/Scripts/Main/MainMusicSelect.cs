@@ -15,6 +15,7 @@ public class MainMusicSelect : MusicSelectRoot
     {
         sceneName = "Main";
         User.Instance.isStoryMode = false;
+        BundlePackage.closet.Load();
         OnChangeSpeed(0f);
         SetupMusic();
         Fader.Instance.FadeIn();
