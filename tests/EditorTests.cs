@@ -11,7 +11,7 @@ public class EditorTests
             + "key F6;type;key F3;wait 0.5;key Return;wait 0.2;key F6;type tester;wait 0.2;screen;"
             + "key F4;wait 0.2;type INE_01 Test;key Return;wait 0.5;key F2;wait 0.2;key Down;key Down;key Return;wait 0.5;screen", scene: "Editor");
 
-        Assert.Contains("> 계속하기", output.Substring(output.IndexOf("[scene] Option (additive)")));
+        Assert.Contains("> 계속하기", PlayTests.ScreenAfter(output, "[scene] Option"));
         Assert.Contains("[popup] 저장 실패 / 제작자 이름이 비었습니다.", output);
         Assert.Contains("INE_01 Messi *", output);
         Assert.Contains("[system] 파일 저장 완료", output);

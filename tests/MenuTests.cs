@@ -63,7 +63,7 @@ public class MenuTests
         var again = folder.Play($"{TITLE};key Return;wait 1.5;screen;key Escape;wait 0.5;screen;key Return;wait 0.5;key Left;key Return;wait 2");
         Assert.DoesNotContain("싱크 조절 룸입니다.", again);
         Assert.Contains("←/→ 싱크 조절  Return: 나가기", again);
-        Assert.Contains("> 계속하기", again.Substring(again.IndexOf("[scene] Option (additive)")));
+        Assert.Contains("> 계속하기", PlayTests.ScreenAfter(again, "[scene] Option"));
         Assert.EndsWith("[scene] Main\n[quit]\n", again);
         Assert.Equal(5, folder.Pref("SYNC_MILLISEC"));
     }

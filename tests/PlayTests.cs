@@ -7,7 +7,7 @@ public class PlayTests
     private static string After(string output, string marker) => output.Substring(output.LastIndexOf(marker));
 
     /// <summary>The first screen printed after the marker.</summary>
-    private static string ScreenAfter(string output, string marker)
+    internal static string ScreenAfter(string output, string marker)
     {
         var rest = output.Substring(output.IndexOf(marker));
         rest = rest.Substring(rest.IndexOf("[screen]"));
