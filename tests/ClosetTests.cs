@@ -45,7 +45,11 @@ public class ClosetTests
         bundle.Init();
         bundle.closet.ChangeOption(CLOSET.MODE, false);
         bundle.closet.ChangeOption(CLOSET.RATE, true);
+        bundle.closet.isApplyCardModes[0] = true;
         bundle.closet.Save();
+        bundle.closet.Reset();
+        bundle.closet.Load();
+        Assert.True(bundle.closet.isApplyCardModes[0]);
 
         Assert.Contains("\"gameMode\": 1", folder.Decrypt("SaveData", "UserCloset.wak"));
         var loaded = ScriptableObject.CreateInstance<ClosetBundle>();

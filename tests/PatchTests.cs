@@ -59,6 +59,15 @@ public class PatchTests
         Assert.False(Directory.Exists(Path.Combine(folder.Music, "OLD_SONG")));
         Assert.Equal(new[] { 2, 1 }, UnityEngine.JsonUtility.FromJson<WJMAX.Version.VersionData>(folder.Decrypt("ClientInfo.txt")).patchList.Select(p => p.bundleVersion));
 
+        File.WriteAllText(Path.Combine(patch, "ServerVersion.txt"), File.ReadAllText(Path.Combine(patch, "ServerVersion.txt"))
+            .Replace("]}],", "]},{\"bundleName\":\"music3\",\"size\":1000,\"bundleVersion\":1,\"applyVersion\":4,\"removeFolders\":[]}],"));
+        using (var server = new PatchServer(patch, FreePort()))
+        {
+            var failed = folder.Play("wait 3;key Return;wait 3", Rewrite(server));
+            Assert.Contains("[popup] 패치 파일 받기 에러 / music3파일을 받을 수 없습니다.", failed);
+            Assert.Contains("[scene] Title", failed);
+        }
+
         File.Copy(Path.Combine(GameFolder.Repo, "stubs", "Updater", "Updater"), Path.Combine(folder.Root, "Updater"));
         File.Delete(Path.Combine(patch, "ServerVersion.txt"));
         File.WriteAllText(Path.Combine(patch, "ServerVersion.txt"), File.ReadAllText(Path.Combine(PatchServer.DefaultRoot, "ServerVersion.txt")).Replace("\"clientVersoin\":0", "\"clientVersoin\":1"));

@@ -34,6 +34,8 @@ public class RecordTests
         Assert.False(records.OnRecord(same, false));
         Assert.Equal(90f, same.oldHighScore.rate);
 
+        Assert.True(records.OnRecord(Play(250000, 85f, RANK.Chicken), false));
+
         Assert.True(records.OnRecord(Play(1, 1f, RANK.Noob), true));
         User.Instance.selectedBundle.ChangeMode(MODE.Angel);
         Assert.True(records.OnRecord(Play(1, 1f, RANK.Noob), false));
@@ -41,7 +43,7 @@ public class RecordTests
         var reloaded = ScriptableObject.CreateInstance<UserRecordBundle>();
         reloaded.Load();
         var best = reloaded.GetRecord("INE_01", MODE.Messi, false);
-        Assert.Equal((200000, 90f, RANK.Pro, 3), (best.bestScore.score, best.bestScore.rate, best.rank, best.playCount));
+        Assert.Equal((250000, 90f, RANK.Pro, 4), (best.bestScore.score, best.bestScore.rate, best.rank, best.playCount));
         Assert.Null(reloaded.GetRecord("INE_02", MODE.Messi, false));
     }
 }

@@ -63,7 +63,12 @@ public static class Program
                     Frame();
                     break;
                 case "wait":
-                    int frames = (int)Math.Round(double.Parse(argument, System.Globalization.CultureInfo.InvariantCulture) / Engine.DeltaTime);
+                    if (!double.TryParse(argument, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out double seconds))
+                    {
+                        Console.WriteLine($"bad wait: {argument}");
+                        break;
+                    }
+                    int frames = (int)Math.Round(seconds / Engine.DeltaTime);
                     for (int i = 0; i < frames && !Engine.isQuitRequested; i++)
                         Frame();
                     break;

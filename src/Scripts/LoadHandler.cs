@@ -39,7 +39,7 @@ namespace DB.Handler
                 using (var request = this.GetWebRequest())
                 {
                     yield return request.SendWebRequest();
-                    if (request.result != UnityWebRequest.Result.ConnectionError)
+                    if (request.result == UnityWebRequest.Result.Success)
                     {
                         onEndedLoad?.Invoke(this.GetFile(request));
                         isSuccess = true;
@@ -78,7 +78,7 @@ namespace DB.Handler
                         using (var request = this.GetWebRequest())
                         {
                             yield return request.SendWebRequest();
-                            if (request.result != UnityWebRequest.Result.ConnectionError)
+                            if (request.result == UnityWebRequest.Result.Success)
                             { 
                                    results.Add(this.GetFile(request));
 

@@ -72,6 +72,7 @@ namespace WJMAX.Version
             {
                 copy.patchList.Add(new Patch(this.patchList[i]));
             }
+            copy.clientVersoin = this.clientVersoin;
 
             return copy;
         }

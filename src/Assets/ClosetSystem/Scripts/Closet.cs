@@ -44,6 +44,7 @@ public class Closet
         randomLevelMin = closet.randomLevelMin;
         randomLevelMax = closet.randomLevelMax;
         equipCard = new List<HaveCard>(closet.equipCard);
+        isApplyCardModes = (bool[])closet.isApplyCardModes.Clone();
     }
     public void RegestedEvent(Action onSave, Action onLoad)
     {

@@ -107,6 +107,7 @@ public class StoryMain : MusicSelectRoot
                 BundlePackage.storyBundle.save.isExistData = false;
                 BundlePackage.storyBundle.Save();
                 SceneManager.LoadScene("FinalEnd");
+                yield break;
             }
             yield return StartCoroutine(CheckIntro());
             yield return StartCoroutine(CheckInvite());

@@ -102,6 +102,7 @@ public class StoryTalker : Singleton<StoryTalker>
                 yield return null;
             }
         }
+        isTalking = false;
         if (!isSkiped)
         {
             onEndTalk?.Invoke();

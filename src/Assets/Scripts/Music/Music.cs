@@ -143,7 +143,7 @@ public class Music : ScriptableObject
 
     public void CalculateSize()
     {
-        SCREEN_RATIO = Screen.height / 1080;
+        SCREEN_RATIO = Screen.height / 1080f;
         BEAT_HEIGHT = (float)(FIXED_BAR_HEIGHT * (60d / bpm * User.Instance.UserSpeed) / 4f);
         BAR_HEIGHT = BEAT_HEIGHT * beatMeter;
     }
@@ -185,7 +185,7 @@ public class Music : ScriptableObject
     }
 
     public double endMilliSec { get { return audio.clip.length * 1000; } }
-    public int currentSample { get { return audio.timeSamples - (int)(startDelayTime * 44100); } }
+    public int currentSample { get { return audio.timeSamples - (int)(startDelayTime * frequency); } }
     public int frequency { get { return audio.clip.frequency; } }
     public int maxSample { get { return audio.clip.samples; } }
     public bool isPlayingSelf { get; private set; }

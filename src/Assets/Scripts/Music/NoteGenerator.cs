@@ -186,6 +186,7 @@ public class NoteGenerator : Generator
                     int result = Mathf.RoundToInt(hp * card.Value * 0.01f);
                     hp += result;
                     maxHp += result;
+                    hpBar.UpdateHp(hp, maxHp);
 
                     cardActivator.ActivateCard(activeCards[CARD.Bmw2]);
                     break;

@@ -96,6 +96,7 @@ public class ResultManager : MonoBehaviour
         scores[5].ShowIncrese(Compare(compareScore.noteScore.bad), Mathf.Abs(compareScore.noteScore.bad).ToString("#,##0"));
         scores[6].ShowIncrese(Compare(compareScore.noteScore.miss), Mathf.Abs(compareScore.noteScore.miss).ToString("#,##0"));
         scores[7].ShowIncrese(Compare(compareScore.rate), Mathf.Abs(compareScore.rate).ToString("F2") + "%");
+        scores[8].ShowIncrese(Compare(compareScore.score), Mathf.Abs(compareScore.score).ToString("#,##0"));
 
         yield return halfSecond;
 

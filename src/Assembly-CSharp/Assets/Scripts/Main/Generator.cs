@@ -117,7 +117,7 @@ public abstract class Generator : MonoBehaviour
             int currentSample = music.currentSample;
             transform.localPosition = Vector3.down * (float)((Music.FIXED_BEAT_HEIGHT *
             User.Instance.UserSpeed) *
-            (currentSample / 44100.0));
+            (currentSample / (double)music.frequency));
             beatManager.OnMove();
         }
     }

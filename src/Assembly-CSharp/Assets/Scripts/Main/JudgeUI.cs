@@ -45,8 +45,8 @@ public class JudgeUI : Singleton<JudgeUI>
         anim.Play();
 
         JudgeColor color = judgeColors[intJudge];
-        judgeText.colorGradient = new VertexGradient(color.upColor, color.downColor,
-            Color.white, Color.white);
+        judgeText.colorGradient = new VertexGradient(color.upColor, color.upColor,
+            color.downColor, color.downColor);
 
         showTime = 1.5f;
     }

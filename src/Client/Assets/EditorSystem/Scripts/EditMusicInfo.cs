@@ -79,6 +79,7 @@ public class EditMusicInfo : Singleton<EditMusicInfo>
         }
         else if(Input.GetKeyDown(KeyCode.Escape))
         {
+            inputFields[index].DeactivateInputField();
             bundle.info.title = oldTitle;
             bundle.info.artist = oldArtist;
             bundle.info.bpm = oldBpm;
@@ -125,6 +126,7 @@ public class EditMusicInfo : Singleton<EditMusicInfo>
 
     private void Confirm()
     {
+        OnEndEdit(index, inputFields[index].text);
         if(!bundle.info.IsSetInfo())
         {
             var reason = string.IsNullOrEmpty(bundle.info.title) ? "제목이 비었습니다." : "BPM은 0보다 커야 합니다.";

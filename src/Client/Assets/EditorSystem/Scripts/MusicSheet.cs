@@ -129,9 +129,9 @@ public class MusicSheet
         string filePath = Paths.GetFilePath(folder, fileName, "txt");
         SheetData temp = data;
 
-        using(StreamReader sr = new StreamReader(filePath))
+        try
         {
-            try
+            using(StreamReader sr = new StreamReader(filePath))
             {
                 string result = sr.ReadToEnd().Trim();
                 result = CryptManager.Decrypt(result);
@@ -141,13 +141,13 @@ public class MusicSheet
 
                 IsChange = false;
             }
-            catch
-            {
-                // 시트 로드 실패.
-                SystemPopup.Instance.Show($"시트 일기 실패!\n 경로가 잘못되었습니다. {filePath}");
-                data = temp;
-                return false;
-            }
+        }
+        catch
+        {
+            // 시트 로드 실패.
+            SystemPopup.Instance.Show($"시트 일기 실패!\n 경로가 잘못되었습니다. {filePath}");
+            data = temp;
+            return false;
         }
         return true;
     }

@@ -161,6 +161,10 @@ public class MusicPatchManager : MonoBehaviour
                     completeSe.Play();
                     SystemPopup.Instance.Show("업데이트가 완료되었습니다!");
                 }
+                else
+                {
+                    yield return StartCoroutine(ShowPopup(errorMessage));
+                }
             }
         }
 
@@ -198,7 +202,7 @@ public class MusicPatchManager : MonoBehaviour
         bool isConnected = false;
 
         // 서버 버전 확인.
-        UnityWebRequest request = UnityWebRequest.Get("https://patchserver.example/WJMAX_PatchServer/raw/server/ServerVersion.txt");
+        using UnityWebRequest request = UnityWebRequest.Get("https://patchserver.example/WJMAX_PatchServer/raw/server/ServerVersion.txt");
         request.SendWebRequest();
 
         // 업데이트 정보를 받는다.
@@ -329,6 +333,8 @@ public class MusicPatchManager : MonoBehaviour
                 yield return null;
             }
         }
+        if(isStopForce)
+            yield break;
         print("패치 파일 다운로드 완료!");
 
         // 압축 해제.
@@ -355,7 +361,7 @@ public class MusicPatchManager : MonoBehaviour
         }
         else
         {
-            UnityWebRequest request = UnityWebRequest.Get(string.Format(URL_FORMAT, patchBundles[index].bundleName));
+            using UnityWebRequest request = UnityWebRequest.Get(string.Format(URL_FORMAT, patchBundles[index].bundleName));
             request.SendWebRequest();
             
             // 용량 캐싱 (ulong -> double 데이터 타입 변환).

@@ -60,7 +60,7 @@ public class ComboUI : Singleton<ComboUI> {
         anim.Stop();
         anim.Play();
 
-        showTime = 1.5f;
+        showTime = combo > 0 ? 1.5f : 0.0f;
     }
 
     public void OnScore(int score) {

@@ -73,6 +73,7 @@ public class UserRecordBundle : ScriptableObject
         if (result.isNewScore)
         {
             record.bestScore = result.ConvertCompare();
+            record.bestScore.rate = result.oldHighScore.rate;
         }
         if (result.isNewRate)
         {

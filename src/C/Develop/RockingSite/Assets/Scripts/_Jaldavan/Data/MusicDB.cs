@@ -53,6 +53,9 @@ public class MusicDB : MonoBehaviour
 
         for(int i = 0; i < allDirectories.Length; ++i)
         {
+            if(!Directory.Exists(Paths.defaultPatchPath + "/" + allDirectories[i]))
+                continue;
+
             var allFile = Directory.GetFiles(Paths.defaultPatchPath + "/" + allDirectories[i]);
 
             for(int j = 0; j < allFile.Length; ++j)
@@ -213,7 +216,7 @@ public class MusicDB : MonoBehaviour
                 await Task.Yield();
             }
             
-            if(www.result != UnityWebRequest.Result.ConnectionError)
+            if(www.result == UnityWebRequest.Result.Success)
             {
                 var downloadTexture = DownloadHandlerTexture.GetContent(www);
                 sprite = Sprite.Create(downloadTexture, new Rect(0, 0, downloadTexture.width, downloadTexture.height), new Vector2(0.5f, 0.5f));
@@ -247,7 +250,7 @@ public class MusicDB : MonoBehaviour
     {
         AudioClip audioClip = null;
 
-        var www = UnityWebRequestMultimedia.GetAudioClip(path, AudioType.OGGVORBIS);
+        using var www = UnityWebRequestMultimedia.GetAudioClip(path, AudioType.OGGVORBIS);
         www.SendWebRequest();
 
         while(!www.isDone)
@@ -255,7 +258,7 @@ public class MusicDB : MonoBehaviour
             await Task.Yield();
         }
 
-        if(www.result != UnityWebRequest.Result.ConnectionError)
+        if(www.result == UnityWebRequest.Result.Success)
         {
             audioClip = DownloadHandlerAudioClip.GetContent(www);
             audioClip.name = "Audio";
