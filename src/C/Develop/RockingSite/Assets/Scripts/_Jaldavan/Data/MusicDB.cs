@@ -53,10 +53,11 @@ public class MusicDB : MonoBehaviour
 
         for(int i = 0; i < allDirectories.Length; ++i)
         {
-            if(!Directory.Exists(Paths.defaultPatchPath + "/" + allDirectories[i]))
+            var patchFolder = Paths.defaultPatchPath + "/" + allDirectories[i];
+            if(!Directory.Exists(patchFolder))
                 continue;
 
-            var allFile = Directory.GetFiles(Paths.defaultPatchPath + "/" + allDirectories[i]);
+            var allFile = Directory.GetFiles(patchFolder);
 
             for(int j = 0; j < allFile.Length; ++j)
             {
