@@ -1,6 +1,6 @@
 using Xunit;
 
-/// <summary>Job 15, the chart editor started on its own in the Player.</summary>
+/// <summary>The chart editor started on its own in the Player.</summary>
 public class EditorTests
 {
     [Fact]

@@ -5,7 +5,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Job 17 and the loading screen's cycling, run on the engine's frame loop in this process.</summary>
+/// <summary>Effects, the loading screen's cycling and equipped cards in normal play, run on the engine's frame loop in this process.</summary>
 public class EngineTests
 {
     private static void Run(float seconds)

@@ -1,4 +1,4 @@
-/// <summary>Player commands for the paths the job tests share (";" separates commands).</summary>
+/// <summary>Player commands for the paths the Player tests share (";" separates commands).</summary>
 public static class Keys
 {
     /// <summary>The no-server popup confirmed, any key pressed: the title menu, "일반 모드" selected.</summary>

@@ -1,7 +1,7 @@
 using System.Collections;
 using Xunit;
 
-/// <summary>Job 2, the song library: bundles from the Music folder, modes, level ranges and the loaders by file type.</summary>
+/// <summary>The song library: bundles from the Music folder, modes, level ranges and the loaders by file type.</summary>
 public class LibraryTests
 {
     [Fact]

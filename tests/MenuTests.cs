@@ -1,7 +1,7 @@
 using Xunit;
 using static Keys;
 
-/// <summary>Jobs 3, 12 and 14, played in the Player: the title menu, the options and the sync room.</summary>
+/// <summary>Played in the Player: the title menu, the options and the sync room.</summary>
 public class MenuTests
 {
     private const string OPTION = TITLE + ";key Down;key Return;wait 1";

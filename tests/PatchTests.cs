@@ -2,7 +2,7 @@ using System.Net;
 using System.Net.Sockets;
 using Xunit;
 
-/// <summary>Job 1, patch and start: the patch server stand-in on this machine, the game pointed at it.</summary>
+/// <summary>Patch and start: the patch server stand-in on this machine, the game pointed at it.</summary>
 public class PatchTests
 {
     private static int FreePort()

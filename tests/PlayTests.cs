@@ -1,7 +1,7 @@
 using Xunit;
 using static Keys;
 
-/// <summary>Jobs 4 to 7 and 16, played in the Player: song select, loading, normal play, pause and result.</summary>
+/// <summary>Played in the Player: song select, loading, normal play, pause and result.</summary>
 public class PlayTests
 {
     private static string After(string output, string marker) => output.Substring(output.LastIndexOf(marker));

@@ -1,8 +1,8 @@
 using Xunit;
 using static Keys;
 
-/// <summary>Jobs 8 to 11, played in the Player: the story, its songs, their outcome and the cards.</summary>
-public class StoryJobTests
+/// <summary>Played in the Player: the story, its songs, their outcome and the cards.</summary>
+public class StoryPlayTests
 {
     private const string CONTINUE = TITLE + ";key Up;key Return;key Return;wait 3";
     private static readonly STORY_CATEGORY[] MEMBERS = { STORY_CATEGORY.INE, STORY_CATEGORY.LILPA, STORY_CATEGORY.GOSEGU };
