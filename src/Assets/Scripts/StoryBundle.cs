@@ -310,7 +310,7 @@ public class StoryBundle : ScriptableObject
 
         if (isExist)
         {
-            STORY_CATEGORY[] m = new STORY_CATEGORY[]
+            STORY_CATEGORY[] members = new STORY_CATEGORY[]
             {
                 STORY_CATEGORY.INE,
                 STORY_CATEGORY.JINGBURGER,
@@ -323,17 +323,17 @@ public class StoryBundle : ScriptableObject
             int size = Random.Range(400, 900);
             for (int i = 0; i < size; i++)
             {
-                int a = Random.Range(0, m.Length);
-                int b = Random.Range(0, m.Length);
+                int a = Random.Range(0, members.Length);
+                int b = Random.Range(0, members.Length);
 
-                STORY_CATEGORY t = m[a];
-                m[a] = m[b];
-                m[b] = t;
+                STORY_CATEGORY t = members[a];
+                members[a] = members[b];
+                members[b] = t;
             }
 
             for (int i = 0; i < 3; i++)
             {
-                var category = m[i];
+                var category = members[i];
                 var musics = BundlePackage.allBundles.Where(b => b.info.storyCategory == category).Select(b => b.folder).ToList();
 
                 for (int j = 0; j < 100; j++)

@@ -15,16 +15,16 @@ public class StorySE : CardSe
     private ParticleSystem goseguFx;
     [SerializeField]
     private ParticleSystem viichanFx;
-    private bool isPlayingInelFx;
+    private bool isPlayingIneFx;
     private bool isPlayingGosegu;
     private bool isPlayingViichanFx;
     protected override void OnPuaseGame()
     {
         base.OnPuaseGame();
-        isPlayingInelFx = ineFx.isPlaying;
+        isPlayingIneFx = ineFx.isPlaying;
         isPlayingGosegu = goseguFx.isPlaying;
         isPlayingViichanFx = viichanFx.isPlaying;
-        if (isPlayingInelFx)
+        if (isPlayingIneFx)
         {
             ineFx.Pause();
         }
@@ -40,7 +40,7 @@ public class StorySE : CardSe
     protected override void OnUnpauseGame()
     {
         base.OnUnpauseGame();
-        if (isPlayingInelFx)
+        if (isPlayingIneFx)
         {
             ineFx.Play();
         }

@@ -2,11 +2,11 @@ using UnityEngine;
 
 public class StorySystemPopup : SystemPopup
 {
-    public static new StorySystemPopup Instance2 { get; private set; }
+    public static new StorySystemPopup Instance { get; private set; }
     protected new void Awake()
     {
         base.Awake();
-        Instance2 = this;
+        Instance = this;
     }
     protected new void Start()
     {

@@ -50,7 +50,7 @@ public class StoryTalker : Singleton<StoryTalker>
         textAnim.gameObject.SetActive(false);
         leftCharactor.SetImage(null, false);
         rightCharactor.SetImage(null, false);
-        skipButton.gameObject.SetActive(false);
+        skipButton.SetActive(false);
         this.isShowSkip = isShowSkip;
     }
     public void StartStory()
@@ -111,22 +111,22 @@ public class StoryTalker : Singleton<StoryTalker>
     private IEnumerator IESkip()
     {
         skipCircle.fillAmount = 0;
-        float ptime = 0;
-        float btime = 1f;
+        float pressTime = 0;
+        float skipTime = 1f;
         yield return new WaitForSeconds(0.5f);
-        skipButton.gameObject.SetActive(true);
+        skipButton.SetActive(true);
         while (isTalking)
         {
             if (Input.GetKey(KeyCode.Escape))
             {
-                ptime = Mathf.Clamp(ptime + Time.deltaTime, 0, btime);
+                pressTime = Mathf.Clamp(pressTime + Time.deltaTime, 0, skipTime);
             }
             else
             {
-                ptime = 0;
+                pressTime = 0;
             }
-            skipCircle.fillAmount = ptime / btime;
-            if (ptime >= btime)
+            skipCircle.fillAmount = pressTime / skipTime;
+            if (pressTime >= skipTime)
             {
                 isSkiped = true;
                 onEndTalk?.Invoke();

@@ -13,9 +13,9 @@ public class StoryTutorial : MonoBehaviour
     public static bool isShowTutorial;
     public void OnStartTutorial(System.Action onEndTutorial)
     {
-        StartCoroutine(Updates(onEndTutorial));
+        StartCoroutine(IETutorial(onEndTutorial));
     }
-    private IEnumerator Updates(System.Action onEndTutorial)
+    private IEnumerator IETutorial(System.Action onEndTutorial)
     {
         isShowTutorial = true;
         for (int i = 0; i < panels.Length; i++)

@@ -12,17 +12,17 @@ public class TimmingBGM : MonoBehaviour
     {
         for (int i = 0; i < guidPanels.Length; i++)
         {
-            guidPanels[i].gameObject.SetActive(false);
+            guidPanels[i].SetActive(false);
         }
         closetBundle.closet.Reset();
         closetBundle.closet.gameMode = GAMEMODE.PLUS;
         if (!TutorialData.Instance.IsTutorial(TutorialData.TUTORIAL.TimmingStart))
         {
-            guidPanels[0].gameObject.SetActive(true);
+            guidPanels[0].SetActive(true);
         }
         else
         {
-            guidPanels[2].gameObject.SetActive(true);
+            guidPanels[2].SetActive(true);
         }
     }
     public void OnFadeIn()

@@ -42,18 +42,18 @@ public class ResultManager : MonoBehaviour
     private IEnumerator IEResultProcess()
     {
         WaitForSeconds filpSecond = new WaitForSeconds(0.1f);
-        WaitForSeconds halfSecond = new WaitForSeconds(0.35f);
-        WaitForSeconds oneSecond = new WaitForSeconds(0.75f);
+        WaitForSeconds shortWait = new WaitForSeconds(0.35f);
+        WaitForSeconds longWait = new WaitForSeconds(0.75f);
 
-        yield return oneSecond;
+        yield return longWait;
 
         Fader.Instance.FadeIn();
 
-        yield return halfSecond;
+        yield return shortWait;
 
         resultMusicInfo.Setup(User.Instance.selectedBundle);
 
-        yield return halfSecond;
+        yield return shortWait;
 
         CompareScore oldHighScore = resultData.oldHighScore;
         CompareScore currentScore = resultData.ConvertCompare();
@@ -98,7 +98,7 @@ public class ResultManager : MonoBehaviour
         scores[7].ShowIncrese(Compare(compareScore.rate), Mathf.Abs(compareScore.rate).ToString("F2") + "%");
         scores[8].ShowIncrese(Compare(compareScore.score), Mathf.Abs(compareScore.score).ToString("#,##0"));
 
-        yield return halfSecond;
+        yield return shortWait;
 
         if (resultData.isNewRate)
         {
@@ -110,15 +110,15 @@ public class ResultManager : MonoBehaviour
             scores[8].ShowNew();
         }
 
-        yield return halfSecond;
+        yield return shortWait;
 
         rank.Show(resultData.rank);
 
-        yield return oneSecond;
+        yield return longWait;
 
         commant.Show(resultData.rank);
 
-        yield return halfSecond;
+        yield return shortWait;
 
         resultData.AutoClear();
 
@@ -182,7 +182,7 @@ public class ResultManager : MonoBehaviour
 
         Destroy(talker.gameObject);
 
-        if (BundlePackage.storyBundle.save.storyLevel < 9 && (int)BundlePackage.storyBundle.save.difficult < 3)
+        if (BundlePackage.storyBundle.save.storyLevel < 9 && BundlePackage.storyBundle.save.difficult < STORY_DIFFICULT.Hell)
         {
             CardSelector.pickCount = 1;
             SceneManager.LoadSceneAsync("SelectCard", LoadSceneMode.Additive);

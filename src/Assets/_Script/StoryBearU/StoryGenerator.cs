@@ -262,13 +262,13 @@ public class StoryGenerator : NoteGenerator
                     yield return StartCoroutine(Wait(0.1f));
                     hp = Mathf.CeilToInt(hp * 0.5f);
                     hpBar.UpdateHp(hp, maxHp);
-                    StorySystemPopup.Instance2.Show("현재 체력 절반 감소!!");
+                    StorySystemPopup.Instance.Show("현재 체력 절반 감소!!");
                     break;
                 case STORY_CATEGORY.JINGBURGER:
                     yield return StartCoroutine(Wait(1.0f));
                     cardSe.BossEffect(STORY_CATEGORY.JINGBURGER);
                     yield return StartCoroutine(Wait(1.5f));
-                    StorySystemPopup.Instance2.Show("모든 스킬 효과 제거!!");
+                    StorySystemPopup.Instance.Show("모든 스킬 효과 제거!!");
                     if (BundlePackage.storyBundle.GetHaveCard(CARD.Bmw) == null)
                     {
                         break;
@@ -312,22 +312,22 @@ public class StoryGenerator : NoteGenerator
                     break;
                 case STORY_CATEGORY.GOSEGU:
                     beforeUserSpeed = user.UserSpeed;
-                    user.UserSpeed = Random.Range(HARD_DAMAGE, 25) * 0.1f;
+                    user.UserSpeed = Random.Range(10, 25) * 0.1f;
                     OnApplyChangeSpeed();
                     yield return StartCoroutine(Wait(0.7f));
                     cardSe.BossEffect(STORY_CATEGORY.GOSEGU);
                     yield return StartCoroutine(Wait(0.2f));
-                    StorySystemPopup.Instance2.Show("노트의 속도가 줄어든다!!");
+                    StorySystemPopup.Instance.Show("노트의 속도가 줄어든다!!");
                     break;
                 case STORY_CATEGORY.VIICHAN:
                     Singleton<Judgement>.Instance.UpdateJudgeMillSecRate(-30);
                     yield return StartCoroutine(Wait(0.7f));
                     cardSe.BossEffect(STORY_CATEGORY.VIICHAN);
                     yield return StartCoroutine(Wait(0.2f));
-                    StorySystemPopup.Instance2.Show("노트 판정 범위 30% 감소!!");
+                    StorySystemPopup.Instance.Show("노트 판정 범위 30% 감소!!");
                     break;
                 case STORY_CATEGORY.WAKGOOD:
-                    StorySystemPopup.Instance2.Show("형은 신이야!!");
+                    StorySystemPopup.Instance.Show("형은 신이야!!");
                     break;
             }
         }
