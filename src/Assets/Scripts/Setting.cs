@@ -32,7 +32,7 @@ public class Setting : ScriptableObject
             {
                 instance = CreateInstance<Setting>();
 
-                var refeshRate = (REFRESH_RATE)PlayerPrefs.GetInt(KEY_REFRESH_RATE, 3);
+                var refeshRate = (REFRESH_RATE)PlayerPrefs.GetInt(KEY_REFRESH_RATE, (int)REFRESH_RATE.RATE144);
                 Application.targetFrameRate = instance.refreshRateValue[(int)refeshRate];
                 PlayerPrefs.SetInt(KEY_REFRESH_RATE, (int)refeshRate);
 
@@ -40,17 +40,17 @@ public class Setting : ScriptableObject
                 instance.noteKey4 = new InputKey[4];
                 instance.noteKey5 = new InputKey[5];
 
-                instance.noteKey4[0] = new InputKey { main = new InputKey.Group((KeyCode)PlayerPrefs.GetInt(KEY_INPUT_MAIN_4_0, (int)KeyCode.D), KEY_INPUT_MAIN_4_0), sub = new InputKey.Group((KeyCode)0, string.Empty) };
-                instance.noteKey4[1] = new InputKey { main = new InputKey.Group((KeyCode)PlayerPrefs.GetInt(KEY_INPUT_MAIN_4_1, (int)KeyCode.F), KEY_INPUT_MAIN_4_1), sub = new InputKey.Group((KeyCode)0, string.Empty) };
-                instance.noteKey4[2] = new InputKey { main = new InputKey.Group((KeyCode)PlayerPrefs.GetInt(KEY_INPUT_MAIN_4_2, (int)KeyCode.J), KEY_INPUT_MAIN_4_2), sub = new InputKey.Group((KeyCode)0, string.Empty) };
-                instance.noteKey4[3] = new InputKey { main = new InputKey.Group((KeyCode)PlayerPrefs.GetInt(KEY_INPUT_MAIN_4_3, (int)KeyCode.K), KEY_INPUT_MAIN_4_3), sub = new InputKey.Group((KeyCode)0, string.Empty) };
+                instance.noteKey4[0] = new InputKey { main = new InputKey.Group((KeyCode)PlayerPrefs.GetInt(KEY_INPUT_MAIN_4_0, (int)KeyCode.D), KEY_INPUT_MAIN_4_0), sub = new InputKey.Group(KeyCode.None, string.Empty) };
+                instance.noteKey4[1] = new InputKey { main = new InputKey.Group((KeyCode)PlayerPrefs.GetInt(KEY_INPUT_MAIN_4_1, (int)KeyCode.F), KEY_INPUT_MAIN_4_1), sub = new InputKey.Group(KeyCode.None, string.Empty) };
+                instance.noteKey4[2] = new InputKey { main = new InputKey.Group((KeyCode)PlayerPrefs.GetInt(KEY_INPUT_MAIN_4_2, (int)KeyCode.J), KEY_INPUT_MAIN_4_2), sub = new InputKey.Group(KeyCode.None, string.Empty) };
+                instance.noteKey4[3] = new InputKey { main = new InputKey.Group((KeyCode)PlayerPrefs.GetInt(KEY_INPUT_MAIN_4_3, (int)KeyCode.K), KEY_INPUT_MAIN_4_3), sub = new InputKey.Group(KeyCode.None, string.Empty) };
 
 
-                instance.noteKey5[0] = new InputKey { main = new InputKey.Group((KeyCode)PlayerPrefs.GetInt(KEY_INPUT_MAIN_5_0, (int)KeyCode.S), KEY_INPUT_MAIN_5_0), sub = new InputKey.Group((KeyCode)0, string.Empty) };
-                instance.noteKey5[1] = new InputKey { main = new InputKey.Group((KeyCode)PlayerPrefs.GetInt(KEY_INPUT_MAIN_5_1, (int)KeyCode.D), KEY_INPUT_MAIN_5_1), sub = new InputKey.Group((KeyCode)0, string.Empty) };
+                instance.noteKey5[0] = new InputKey { main = new InputKey.Group((KeyCode)PlayerPrefs.GetInt(KEY_INPUT_MAIN_5_0, (int)KeyCode.S), KEY_INPUT_MAIN_5_0), sub = new InputKey.Group(KeyCode.None, string.Empty) };
+                instance.noteKey5[1] = new InputKey { main = new InputKey.Group((KeyCode)PlayerPrefs.GetInt(KEY_INPUT_MAIN_5_1, (int)KeyCode.D), KEY_INPUT_MAIN_5_1), sub = new InputKey.Group(KeyCode.None, string.Empty) };
                 instance.noteKey5[2] = new InputKey { main = new InputKey.Group((KeyCode)PlayerPrefs.GetInt(KEY_INPUT_MAIN_5_2, (int)KeyCode.V), KEY_INPUT_MAIN_5_2), sub = new InputKey.Group((KeyCode)PlayerPrefs.GetInt(KEY_INPUT_SUB_5_2, (int)KeyCode.N), KEY_INPUT_SUB_5_2) };
-                instance.noteKey5[3] = new InputKey { main = new InputKey.Group((KeyCode)PlayerPrefs.GetInt(KEY_INPUT_MAIN_5_3, (int)KeyCode.K), KEY_INPUT_MAIN_5_3), sub = new InputKey.Group((KeyCode)0, string.Empty) };
-                instance.noteKey5[4] = new InputKey { main = new InputKey.Group((KeyCode)PlayerPrefs.GetInt(KEY_INPUT_MAIN_5_4, (int)KeyCode.L), KEY_INPUT_MAIN_5_4), sub = new InputKey.Group((KeyCode)0, string.Empty) };
+                instance.noteKey5[3] = new InputKey { main = new InputKey.Group((KeyCode)PlayerPrefs.GetInt(KEY_INPUT_MAIN_5_3, (int)KeyCode.K), KEY_INPUT_MAIN_5_3), sub = new InputKey.Group(KeyCode.None, string.Empty) };
+                instance.noteKey5[4] = new InputKey { main = new InputKey.Group((KeyCode)PlayerPrefs.GetInt(KEY_INPUT_MAIN_5_4, (int)KeyCode.L), KEY_INPUT_MAIN_5_4), sub = new InputKey.Group(KeyCode.None, string.Empty) };
 
                 instance.mixer = Resources.Load<AudioMixer>("Mixer");
                 instance.VolumnMaster = PlayerPrefs.GetInt(KEY_VOLUMN_MASTER, 3);
@@ -95,10 +95,10 @@ public class Setting : ScriptableObject
     private const string KEY_REFRESH_RATE = "REFRESH_RATE";
     public bool ChangeRefreshRate(bool isLeft)
     {
-        int t = PlayerPrefs.GetInt(KEY_REFRESH_RATE);
-        var refeshRate = (REFRESH_RATE)Mathf.Clamp(t + (isLeft ? -1 : 1), 0, (int)REFRESH_RATE.COUNT - 1);
+        int current = PlayerPrefs.GetInt(KEY_REFRESH_RATE);
+        var refeshRate = (REFRESH_RATE)Mathf.Clamp(current + (isLeft ? -1 : 1), 0, (int)REFRESH_RATE.COUNT - 1);
 
-        if (t != (int)refeshRate)
+        if (current != (int)refeshRate)
         {
             Application.targetFrameRate = refreshRateValue[(int)refeshRate];
             PlayerPrefs.SetInt(KEY_REFRESH_RATE, (int)refeshRate);
@@ -125,46 +125,46 @@ public class Setting : ScriptableObject
 
     public KeyCode GetKey(KEY key, int index, bool isMain)
     {
-        InputKey[] post = null;
+        InputKey[] noteKeys = null;
         switch (key)
         {
             case KEY.Key4:
-                post = noteKey4;
+                noteKeys = noteKey4;
                 break;
             case KEY.Key5:
-                post = noteKey5;
+                noteKeys = noteKey5;
                 break;
         }
 
-        if (post == null)
-            return 0;
+        if (noteKeys == null)
+            return KeyCode.None;
 
 
         if (!isMain)
-            return post[index].sub.key;
-        return post[index].main.key;
+            return noteKeys[index].sub.key;
+        return noteKeys[index].main.key;
     }
 
     public void SetKey(KEY key, int index, KeyCode inputKey, bool isMain)
     {
-        InputKey[] post = null;
+        InputKey[] noteKeys = null;
         switch (key)
         {
             case KEY.Key4:
-                post = noteKey4;
+                noteKeys = noteKey4;
                 break;
             case KEY.Key5:
-                post = noteKey5;
+                noteKeys = noteKey5;
                 break;
         }
 
-        InputKey.Group selected = isMain ? post[index].main : post[index].sub;
+        InputKey.Group selected = isMain ? noteKeys[index].main : noteKeys[index].sub;
 
-        for (int i = 0; i < post.Length; i++)
+        for (int i = 0; i < noteKeys.Length; i++)
         {
             if (i != index)
             {
-                var temp = isMain ? post[i].main : post[i].sub;
+                var temp = isMain ? noteKeys[i].main : noteKeys[i].sub;
 
                 if (temp.key == inputKey)
                 {
@@ -188,10 +188,10 @@ public class Setting : ScriptableObject
     }
     public bool ChangeDisplayMode(bool isLeft)
     {
-        var t = DisplayMode;
-        var display = (DISPLAY_MODE)Mathf.Clamp((int)t + (isLeft ? -1 : 1), 0, (int)DISPLAY_MODE.Count - 1);
+        var current = DisplayMode;
+        var display = (DISPLAY_MODE)Mathf.Clamp((int)current + (isLeft ? -1 : 1), 0, (int)DISPLAY_MODE.Count - 1);
 
-        if (t != display)
+        if (current != display)
         {
             DisplayMode = display;
             UpdateDisplayMode(display);
@@ -224,13 +224,13 @@ public class Setting : ScriptableObject
     }
     public bool ChangeResolution(bool isLeft)
     {
-        var t = ResolutionIndex;
-        var display = Mathf.Clamp(t + (isLeft ? -1 : 1), 0, resolutions.Length - 1);
+        var current = ResolutionIndex;
+        var next = Mathf.Clamp(current + (isLeft ? -1 : 1), 0, resolutions.Length - 1);
 
-        if (t != display)
+        if (current != next)
         {
-            ResolutionIndex = display;
-            var resolution = resolutions[display];
+            ResolutionIndex = next;
+            var resolution = resolutions[next];
             Screen.SetResolution(resolution.width, resolution.height, DisplayMode == DISPLAY_MODE.FullScreen);
             return true;
         }
@@ -261,36 +261,36 @@ public class Setting : ScriptableObject
 
     public bool ChangeVideoShowing(bool isLeft)
     {
-        var b = PlayerPrefs.GetInt(KEY_VIDEO_SHOWING);
-        var go = Mathf.Clamp(b + (isLeft ? -1 : 1), 0, 1);
+        var current = PlayerPrefs.GetInt(KEY_VIDEO_SHOWING);
+        var next = Mathf.Clamp(current + (isLeft ? -1 : 1), 0, 1);
 
-        if (b != go)
+        if (current != next)
         {
-            IsVideoShowing = go == 1;
+            IsVideoShowing = next == 1;
             return true;
         }
         return false;
     }
     public bool ChangeGearPosition(bool isLeft)
     {
-        var b = PlayerPrefs.GetInt(KEY_GEAR_POSITION);
-        var go = Mathf.Clamp(b + (isLeft ? -1 : 1), 0, 1);
+        var current = PlayerPrefs.GetInt(KEY_GEAR_POSITION);
+        var next = Mathf.Clamp(current + (isLeft ? -1 : 1), 0, 1);
 
-        if (b != go)
+        if (current != next)
         {
-            GearPosition = go;
+            GearPosition = next;
             return true;
         }
         return false;
     }
     public bool ChangeEndFast(bool isLeft)
     {
-        var b = PlayerPrefs.GetInt(KEY_END_FAST);
-        var go = Mathf.Clamp(b + (isLeft ? -1 : 1), 0, 1);
+        var current = PlayerPrefs.GetInt(KEY_END_FAST);
+        var next = Mathf.Clamp(current + (isLeft ? -1 : 1), 0, 1);
 
-        if (b != go)
+        if (current != next)
         {
-            IsEndFast = go == 1;
+            IsEndFast = next == 1;
             return true;
         }
         return false;
@@ -309,8 +309,7 @@ public class Setting : ScriptableObject
         get { return PlayerPrefs.GetInt(KEY_VOLUMN_MASTER); }
         set
         {
-            var v = LogVolumn(value);
-            mixer.SetFloat("Master", v);
+            mixer.SetFloat("Master", LogVolumn(value));
             PlayerPrefs.SetInt(KEY_VOLUMN_MASTER, value);
 
             SetDirectVolumn();
@@ -321,8 +320,7 @@ public class Setting : ScriptableObject
         get { return PlayerPrefs.GetInt(KEY_VOLUMN_BGM); }
         set
         {
-            var v = LogVolumn(value);
-            mixer.SetFloat("BGM", v);
+            mixer.SetFloat("BGM", LogVolumn(value));
             PlayerPrefs.SetInt(KEY_VOLUMN_BGM, value);
         }
     }
@@ -331,8 +329,7 @@ public class Setting : ScriptableObject
         get { return PlayerPrefs.GetInt(KEY_VOLUMN_HIT); }
         set
         {
-            var v = LogVolumn(value);
-            mixer.SetFloat("HIT", v);
+            mixer.SetFloat("HIT", LogVolumn(value));
             PlayerPrefs.SetInt(KEY_VOLUMN_HIT, value);
 
             SetDirectVolumn();
@@ -343,8 +340,7 @@ public class Setting : ScriptableObject
         get { return PlayerPrefs.GetInt(KEY_VOLUMN_SE); }
         set
         {
-            var v = LogVolumn(value);
-            mixer.SetFloat("SE", v);
+            mixer.SetFloat("SE", LogVolumn(value));
             PlayerPrefs.SetInt(KEY_VOLUMN_SE, value);
         }
     }
@@ -353,8 +349,7 @@ public class Setting : ScriptableObject
         get { return PlayerPrefs.GetInt(KEY_VOLUMN_VOICE); }
         set
         {
-            var v = LogVolumn(value);
-            mixer.SetFloat("Voice", v);
+            mixer.SetFloat("Voice", LogVolumn(value));
             PlayerPrefs.SetInt(KEY_VOLUMN_VOICE, value);
         }
     }
@@ -377,8 +372,7 @@ public class Setting : ScriptableObject
 
     public void SwitchMute(bool isMute)
     {
-        var v = LogVolumn(isMute ? -80 : VolumnMaster);
-        mixer.SetFloat("Master", v);
+        mixer.SetFloat("Master", LogVolumn(isMute ? -80 : VolumnMaster));
     }
     public float VolumnDirectHit { get; private set; }
     #endregion

@@ -108,18 +108,18 @@ public class TitleManager : MonoBehaviour
         if (!Input.anyKeyDown)
             return;
 
-        var line = string.Empty;
+        var key = string.Empty;
 
         if (Input.GetKeyDown(KeyCode.W))
-            line = "W";
+            key = "W";
         else if (Input.GetKeyDown(KeyCode.J))
-            line = "J";
+            key = "J";
         else if (Input.GetKeyDown(KeyCode.M))
-            line = "M";
+            key = "M";
         else if (Input.GetKeyDown(KeyCode.A))
-            line = "A";
+            key = "A";
         else if (Input.GetKeyDown(KeyCode.X))
-            line = "X";
+            key = "X";
 
 
         if (cheetKeyInput.Count >= 5)
@@ -127,8 +127,8 @@ public class TitleManager : MonoBehaviour
             cheetKeyInput.RemoveAt(0);
         }
 
-        if(string.IsNullOrEmpty(line) == false)
-            cheetKeyInput.Add(line);
+        if(string.IsNullOrEmpty(key) == false)
+            cheetKeyInput.Add(key);
     }
 
     public void OnStartTitle()

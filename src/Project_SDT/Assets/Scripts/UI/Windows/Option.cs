@@ -68,18 +68,18 @@ public class Option : Singleton<Option> {
             window.gameObject.SetActive(false);
         }
 
-        foreach(UIButton button in this.buttons) {
+        foreach(UIButton button in buttons) {
             button.gameObject.SetActive(false);
         }
 
-        var buttons = typeButtons.Where(t => t.type == scene).First().buttons;
+        var sceneButtons = typeButtons.Where(t => t.type == scene).First().buttons;
 
-        for(int i = 0; i < buttons.Length; i++) {
-            buttons[i].gameObject.SetActive(true);
-            buttons[i].transform.SetAsLastSibling();
+        for(int i = 0; i < sceneButtons.Length; i++) {
+            sceneButtons[i].gameObject.SetActive(true);
+            sceneButtons[i].transform.SetAsLastSibling();
 
-            buttons[i].SetNavigation((i > 0 ? buttons[i - 1] : null), KeyCode.UpArrow);
-            buttons[i].SetNavigation((i < buttons.Length - 1 ? buttons[i + 1] : null), KeyCode.DownArrow);
+            sceneButtons[i].SetNavigation((i > 0 ? sceneButtons[i - 1] : null), KeyCode.UpArrow);
+            sceneButtons[i].SetNavigation((i < sceneButtons.Length - 1 ? sceneButtons[i + 1] : null), KeyCode.DownArrow);
         }
 
         windows[0].gameObject.SetActive(true);

@@ -27,7 +27,7 @@ public class Popup : Singleton<Popup>
 
     public void Show(string text)
     {
-        Show(text, (Action)null);
+        Show(text, null);
     }
 
     public void Show(string text, Action onEnd)

@@ -36,11 +36,11 @@ public class OptionKeyManager : MenuWindow {
         popupAnim.Play("PopupSideOpen");
 
         var keyCodes = (KeyCode[])System.Enum.GetValues(typeof(KeyCode));
-        KeyCode selectKey = (KeyCode)0;
+        KeyCode selectKey = KeyCode.None;
 
         yield return new WaitForEndOfFrame();
 
-        while((int)selectKey == 0) {
+        while(selectKey == KeyCode.None) {
             if(Input.anyKeyDown && !Input.GetKeyDown(KeyCode.Return)) {
                 foreach(var code in keyCodes) {
                     if(Input.GetKeyDown(code)) {
