@@ -62,7 +62,7 @@ public class Closet
         randomLevelMin = 1;
         randomLevelMax = 15;
         equipCard = new List<HaveCard>();
-        isApplyCardModes = new bool[4];
+        isApplyCardModes = new bool[(int)MODE.Count];
         isApplyCardModes[0] = false;
         isApplyCardModes[1] = false;
         isApplyCardModes[2] = false;

@@ -61,8 +61,8 @@ public class Music : ScriptableObject
 
         if (bundle is PlayMusicBundle)
         {
-            PlayMusicBundle temp = bundle as PlayMusicBundle;
-            this.video.url = temp.isPlayHidden ? temp.hiddenUrl : temp.videoUrl;
+            PlayMusicBundle playBundle = bundle as PlayMusicBundle;
+            this.video.url = playBundle.isPlayHidden ? playBundle.hiddenUrl : playBundle.videoUrl;
             this.video.time = 0;
             this.video.Prepare();
         }

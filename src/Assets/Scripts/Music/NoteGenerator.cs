@@ -183,9 +183,9 @@ public class NoteGenerator : Generator
                 }
             case CARD.Bmw2:
                 {
-                    int result = Mathf.RoundToInt(hp * card.Value * 0.01f);
-                    hp += result;
-                    maxHp += result;
+                    int addHp = Mathf.RoundToInt(hp * card.Value * 0.01f);
+                    hp += addHp;
+                    maxHp += addHp;
                     hpBar.UpdateHp(hp, maxHp);
 
                     cardActivator.ActivateCard(activeCards[CARD.Bmw2]);
@@ -407,8 +407,7 @@ public class NoteGenerator : Generator
             result.AutoClear();
         }
 
-        var gameMode = BundlePackage.closet.gameMode;
-        if (!user.isStoryMode && gameMode != GAMEMODE.AUTO)
+        if (!user.isStoryMode && BundlePackage.closet.gameMode != GAMEMODE.AUTO)
         {
             if (!BundlePackage.closet.IsEquipMode(user.selectedBundle.sheet.mode))
             {

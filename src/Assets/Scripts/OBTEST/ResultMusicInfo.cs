@@ -25,7 +25,7 @@ public class ResultMusicInfo : MonoBehaviour
 
         panel.SetActive(true);
 
-        int idx = (int)bundle.sheet.mode + (BundlePackage.closet.gameMode == GAMEMODE.PLUS ? 4 : 0);
+        int idx = (int)bundle.sheet.mode + (BundlePackage.closet.gameMode == GAMEMODE.PLUS ? (int)MODE.Count : 0);
         for (int i = 0; i < modePanels.Length; i++)
         {
             modePanels[i].SetActive(idx == i);

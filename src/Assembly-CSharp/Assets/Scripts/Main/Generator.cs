@@ -128,9 +128,9 @@ public abstract class Generator : MonoBehaviour
         float upPosY = downPosY + 1080.0f + syncPivot.localPosition.y;
         foreach (Note note in noteList)
         {
-            float localYPos = note.rectTransform.localPosition.y;
-            float localY = (localYPos + note.rectTransform.sizeDelta.y);
-            bool active = (localYPos < upPosY) && (localY > downPosY);
+            float noteBottomY = note.rectTransform.localPosition.y;
+            float noteTopY = (noteBottomY + note.rectTransform.sizeDelta.y);
+            bool active = (noteBottomY < upPosY) && (noteTopY > downPosY);
             note.gameObject.SetActive(active);
         }
     }

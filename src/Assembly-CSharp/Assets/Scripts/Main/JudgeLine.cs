@@ -44,8 +44,8 @@ public class JudgeLine : MonoBehaviour
 
     public void UpdateHitEffect()
     {
-        Vector3 screenPos = Camera.main.ScreenToWorldPoint(hitPivot.position);
-        screenPos.z = 0.0f;
-        effect.transform.position = screenPos;
+        Vector3 worldPos = Camera.main.ScreenToWorldPoint(hitPivot.position);
+        worldPos.z = 0.0f;
+        effect.transform.position = worldPos;
     }
 }

@@ -62,7 +62,7 @@ public class Judgement : Singleton<Judgement>
             Score = 0;
 
             double jpsStd = MAX_NOTE <= 0 ? 0.0 : MAX_SCORE / MAX_NOTE;
-            JUDGE_PER_SCORE = new double[5];
+            JUDGE_PER_SCORE = new double[(int)JUDGE.Count];
             for (int i = 0; i < JUDGE_PER_SCORE.Length; i++)
             {
                 JUDGE_PER_SCORE[i] = jpsStd * (JUDGE_PER_RATE[i] * 0.1f);
@@ -88,7 +88,7 @@ public class Judgement : Singleton<Judgement>
                 hitNoteCount++;
                 ratePoint += JUDGE_PER_RATE[(int)recordJudge];
                 float maxRate = hitNoteCount * JUDGE_PER_RATE[0];
-                Rate = Mathf.RoundToInt(((float)ratePoint / maxRate) * 10000f) * 0.01f;
+                Rate = Mathf.RoundToInt((ratePoint / maxRate) * 10000f) * 0.01f;
 
                 scorePoint += JUDGE_PER_SCORE[(int)recordJudge];
                 if (judgeCount[JUDGE.Perfect] >= MAX_COMBO)
@@ -173,7 +173,7 @@ public class Judgement : Singleton<Judgement>
     // 노트 하나의 판정 밀리초
     private double JUDGE_FRAME_MILLISEC;
     // 노트 판정 범위(밀리초)
-    private System.Collections.Generic.Dictionary<JUDGE, double> judgeMillSec;
+    private Dictionary<JUDGE, double> judgeMillSec;
     // 성과를 비판정으로 처리하는 기준 판정
     protected JUDGE cutJudge;
     // 롱 노트의 간격
@@ -496,8 +496,7 @@ public class Judgement : Singleton<Judgement>
                 if (isDown)
                 {
                     Note peekNote = judgeLine.noteList.Peek();
-                    double tempMilliSec = noteTime;
-                    JUDGE judge = TryJudge(tempMilliSec);
+                    JUDGE judge = TryJudge(noteTime);
                     if (judge != JUDGE.None)
                     {
                         bool isSingle = peekNote.data.type == NOTE.Single;

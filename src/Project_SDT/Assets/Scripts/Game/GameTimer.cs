@@ -11,7 +11,7 @@ public class GameTimer : Singleton<GameTimer> {
     private TMP_Text timerText;
 
     private void Start() {
-        timerPanel.gameObject.SetActive(false);
+        timerPanel.SetActive(false);
     }
 
     public void StartTimer(System.Action onEndTimer) {
@@ -24,7 +24,7 @@ public class GameTimer : Singleton<GameTimer> {
         float maxTime = 3.0f;
         float time = maxTime;
 
-        timerPanel.gameObject.SetActive(true);
+        timerPanel.SetActive(true);
 
         while((time = Mathf.Clamp(time - Time.deltaTime, 0.0f, maxTime)) > 0.0f) {
             timerText.text = Mathf.CeilToInt(time).ToString();
@@ -36,7 +36,7 @@ public class GameTimer : Singleton<GameTimer> {
             yield return null;
         }
 
-        timerPanel.gameObject.SetActive(false);
+        timerPanel.SetActive(false);
 
         Windows.CloseWindow(gameObject);
 
