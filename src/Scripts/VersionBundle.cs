@@ -112,9 +112,9 @@ namespace WJMAX.Version
             {
                 if (i >= this.client.patchList.Count)
                 {
-                    Patch i_copy = new Patch(this.server.patchList[i]);
-                    i_copy.bundleVersion = 0;
-                    this.client.patchList.Add(i_copy);
+                    Patch newPatch = new Patch(this.server.patchList[i]);
+                    newPatch.bundleVersion = 0;
+                    this.client.patchList.Add(newPatch);
                 }
 
                 var clientData = this.client.patchList[i];

@@ -318,7 +318,7 @@ public class MusicPatchManager : MonoBehaviour
             {
                 if(index < cnt)
                 {
-                    StartCoroutine(IEDownloadPathFile(index, () =>
+                    StartCoroutine(IEDownloadPatchFile(index, () =>
                     {
                         finishCount++;
                     }));
@@ -352,7 +352,7 @@ public class MusicPatchManager : MonoBehaviour
     }
     
     private double[] downladedByte;
-    private IEnumerator IEDownloadPathFile(int index, Action onEnd)
+    private IEnumerator IEDownloadPatchFile(int index, Action onEnd)
     {
         // 파일이 이미 존재한다.
         if(File.Exists(ConvertZipPath(patchBundles[index].bundleName)))

@@ -246,15 +246,14 @@ public class ResourceBundle : ScriptableObject
         for(int i = 0; i < 3; ++i)
         {
             var sum = dictionaryCards.Select(q => q.weight).Sum() * Random.value;
-            var third = 0f;
+            var cumulative = 0f;
 
             for(int j = 0; j < dictionaryCards.Count; ++j)
             {
-                third += dictionaryCards[j].weight;
-                if(sum <= third)
+                cumulative += dictionaryCards[j].weight;
+                if(sum <= cumulative)
                 {
-                    var t = dictionaryCards[j];
-                    gachaResult[i] = t;
+                    gachaResult[i] = dictionaryCards[j];
                     dictionaryCards.RemoveAt(j);
                     break;
                 }
@@ -271,6 +270,6 @@ public class ResourceBundle : ScriptableObject
 
     #region 카드 장착
     public Card GetEquipCard(int index) => equipCardList[index];
-    public Card GeEquiptCard(CARD id) => equipCardList.Where(c => c.id == id).First();
+    public Card GetEquipCard(CARD id) => equipCardList.Where(c => c.id == id).First();
     #endregion
 }

@@ -126,8 +126,8 @@ public class EditMusicBundle : MusicBundle
             return;
         }
 
-        var fileName = $"{rootFileName} {sheet.mode}";
-        Singleton<EditDirectory>.Instance.Open("다른 이름으로 저장", "저장", folder, fileName, EditDirectory.TYPE.Save, EditDirectory.EXTENTION.File, true,
+        var defaultFileName = $"{rootFileName} {sheet.mode}";
+        Singleton<EditDirectory>.Instance.Open("다른 이름으로 저장", "저장", folder, defaultFileName, EditDirectory.TYPE.Save, EditDirectory.EXTENTION.File, true,
         fileName =>
         {
             if(string.IsNullOrEmpty(fileName))

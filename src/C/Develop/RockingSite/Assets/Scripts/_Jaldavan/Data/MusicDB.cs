@@ -159,12 +159,12 @@ public class MusicDB : MonoBehaviour
                         info = LoadJsonFile<MusicInfo>(filePathes[i]);
                         break;
                     case ".mp4":
-                        var p2 = filePathes[i].ToLower();
-                        if(p2.Contains("preview"))
+                        var lowerVideoPath = filePathes[i].ToLower();
+                        if(lowerVideoPath.Contains("preview"))
                         {
                             previewUrl = filePathes[i];
                         }
-                        else if(p2.Contains("hidden"))
+                        else if(lowerVideoPath.Contains("hidden"))
                         {
                             hiddenUrl = filePathes[i];
                         }
@@ -174,8 +174,8 @@ public class MusicDB : MonoBehaviour
                         }
                         break;
                     case ".ogg":
-                        var p = filePathes[i].ToLower();
-                        if(p.Contains("hidden"))
+                        var lowerAudioPath = filePathes[i].ToLower();
+                        if(lowerAudioPath.Contains("hidden"))
                         {
                             hiddenAudioPath = filePathes[i];
                         }
